@@ -1,0 +1,8 @@
+namespace SynoNo.Utils
+{
+    public class OrientationUtil
+    {
+        public static void EnableRotation() {}
+        public static void DisableRotation() {}
+    }
+}

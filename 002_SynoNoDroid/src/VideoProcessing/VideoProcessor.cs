@@ -1,0 +1,122 @@
+using System;
+using SynoNo.Core.Extensions;
+using SynoNo.Core.Models.Files;
+using SynoNo.Data.Abstractions;
+using SynoNo.Data.PersistenceModels;
+using SynoNo.Droid.Utils;
+using Android.Media;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace SynoNo.Droid.VideoProcessing
+{
+    public class VideoProcessor : IVideoProcessor
+    {
+        /// <summary>
+        /// Cuts the last RequestedHighlightLength seconds of the queued clip into a new highlight
+        /// file; the trim deletes the source clip once it completes.
+        /// </summary>
+        public async Task<(bool fileCreated, FileLocation fileProcessing)> CreateHighlightAsync(
+            HighlightQueue queuedItem)
+        {
+            var result = await AndroidVideo.TrimVideo(queuedItem.HighlightClipLastSection,
+                    queuedItem.RequestedHighlightLength, false);
+            return (result.Item1, result.Item2);
+        }
+
+        /// <summary>
+        /// Always reports true; a failure in GetThumb comes out as an exception, never as false.
+        /// </summary>
+        public (bool createThumb, FileLocation thumbFile) CreateThumbFromVideo(string videoFile)
+        {
+            var fileLocation = AndroidVideo.GetThumb(videoFile);
+            return (true, fileLocation);
+        }
+
+        public void ExportToGallery(string videoFile, Action<bool> callBack)
+        {
+            var picturesDirectory =
+                Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDcim)
+                    ?.ToString();
+            // Copies go into a SynoNo folder under the public DCIM directory.
+            var exifDir = picturesDirectory + "/" + "SynoNo";
+            if (!Directory.Exists(exifDir))
+            {
+                Directory.CreateDirectory(exifDir);
+            }
+
+            var fileName = Path.GetFileName(videoFile);
+            try
+            {
+                var newFile = Path.Combine(exifDir, fileName);
+                // Without overwrite, File.Copy throws if a file of that name is already there, and
+                // the callback then gets false.
+                File.Copy(videoFile, newFile);
+
+                // Scanning the copy makes it show up in the gallery.
+                MediaScannerConnection.ScanFile(Plugin.CurrentActivity.CrossCurrentActivity.Current.AppContext,
+                    new[] { newFile }, null, null);
+
+                callBack?.Invoke(true);
+            }
+            catch (Exception)
+            {
+                callBack?.Invoke(false);
+            }
+        }
+
+        public bool FileExists(string file)
+        {
+            if (File.Exists(file.RemoveLocalIfNeeded())) return true;
+            return false;
+        }
+
+        public FileLocation GetFileLocation(string appRelativePath)
+        {
+            var location = new FileLocation {AppRelativeFilePath = appRelativePath};
+
+            location.FullFilePath = Path.Combine(AndroidVideo.GetMyDocumentsPath(),appRelativePath);
+
+            return location;
+        }
+
+        public void DeleteTempFiles()
+        {
+            // Clears only the files in TempVideo; a file that cannot be deleted is skipped so the
+            // rest are still removed.
+            string path =Path.Combine(AndroidVideo.GetMyDocumentsPath(), "TempVideo");
+
+            if (!Directory.Exists(path)) return;
+            DirectoryInfo di = new DirectoryInfo(path);
+            foreach (var file in di.GetFiles())
+            {
+                try
+                {
+                    file.Delete();
+                }
+                catch { }
+            }
+        }
+
+        public void DeleteOrphanedFiles(string[] relFilePaths)
+        {
+        }
+
+
+        /// <summary>
+        /// Reports false instead of throwing when the delete fails.
+        /// </summary>
+        public bool DeleteFile(string filePath)
+        {
+            try
+            {
+                File.Delete(filePath);
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SynoNo.Core.Enums
+{
+    /// <summary>
+    /// Which edges of a control get a border.
+    /// </summary>
+    public enum BorderType
+    {
+        All, Bottom
+    }
+}

@@ -1,0 +1,10 @@
+namespace SynoNo.Core.Enums
+{
+    /// <summary>
+    /// Action taken after the camera page closes.
+    /// </summary>
+    public enum VideoCameraCloseAction
+    {
+        Nothing, GoToVideoPlayer
+    }
+}

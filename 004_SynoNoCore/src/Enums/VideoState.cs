@@ -1,0 +1,10 @@
+namespace SynoNo.Core.Enums
+{
+    /// <summary>
+    /// Playback state sent with VideoStateChanged.
+    /// </summary>
+    public enum VideoState
+    {
+        Playing, Paused, Stopped, Frame
+    }
+}

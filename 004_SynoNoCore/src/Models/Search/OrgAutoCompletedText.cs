@@ -1,0 +1,26 @@
+namespace SynoNo.Core.Models.Search
+{
+    public class OrgAutoCompletedText
+    {
+        /// <summary>
+        /// Splits a suggestion into the typed part and the full text for display.
+        /// </summary>
+        public OrgAutoCompletedText(string str, string searchedQuery, int organisationId)
+        {
+            FullText = str;
+            HighlightedText = searchedQuery;
+            OrganisationId = organisationId;
+            // Takes the first searchedQuery.Length characters of str. Throws
+            // ArgumentOutOfRangeException when the query is longer than str.
+            NormalText = str.Substring(0, searchedQuery.Length);
+        }
+
+        public string HighlightedText { get; set; }
+        
+        public string NormalText { get; set; }
+        
+        public string FullText { get; set; }
+        
+        public int OrganisationId { get; set; }
+    }
+}

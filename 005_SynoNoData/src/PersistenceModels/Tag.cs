@@ -1,0 +1,15 @@
+using SynoNo.Core.Models;
+using SQLite;
+
+namespace SynoNo.Data.PersistenceModels
+{
+    public class Tag
+    {
+        /// <summary>
+        /// Not AutoIncrement, so callers must supply the Id.
+        /// </summary>
+        [PrimaryKey]
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}

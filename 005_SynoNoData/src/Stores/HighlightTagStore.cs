@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using System.Linq.Expressions;
+using SynoNo.Core.Utilities;
+using SynoNo.Core.Models.Logging;
+using SynoNo.Core.Extensions;
+using SynoNo.Data.PersistenceModels;
+using SynoNo.Data.Abstractions;
+
+namespace SynoNo.Data.Stores {
+    /// <summary>
+    /// Holds HighlightTag rows; all behaviour comes from SqlStore.
+    /// </summary>
+    public class HighlightTagStore : SqlStore<HighlightTag>, IHighlightTagStore
+    {
+
+    }
+}

@@ -1,0 +1,21 @@
+using System.Linq;
+using Xamarin.Forms;
+using System.Linq.Expressions;
+using SynoNo.Core.Utilities;
+using SynoNo.Core.Models.Logging;
+using SynoNo.Core.Extensions;
+using SynoNo.Data.PersistenceModels;
+using SynoNo.Data.Abstractions;
+
+namespace SynoNo.Data.Stores
+{
+    public class OrganisationStore : SqlStore<Organisation>, IOrganisationStore
+    {
+        public Organisation LastOrDefault()
+        {
+            // Reads every row in memory and returns the final one. With no ORDER BY, it follows
+            // SQLite's row order.
+            return this.Table.LastOrDefault();
+        }
+    }
+}
