@@ -14,8 +14,6 @@ using SynoNo.Data.PersistenceModels;
 using SynoNo.Droid.Utils;
 using SynoNo.Extensions;
 using SynoNo.Pages.Video;
-using SynoNo.Services.DataServices;
-using SynoNo.Services.NavigationServices;
 using Java.IO;
 using Java.Lang;
 using Xamarin.Essentials;

@@ -6,7 +6,7 @@ namespace SynoNo.Api.Client
     /// <summary>
     /// Groups the service's endpoint objects; all of them are expected to share the token set here.
     /// </summary>
-    public interface ISportyApi
+    public partial interface ISportyApi
     {
         AuthApiEndpoint Auth { get; }
         OrganisationApiEndpoint Organisation { get; }

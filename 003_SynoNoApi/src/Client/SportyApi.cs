@@ -9,9 +9,8 @@ namespace SynoNo.Api.Client
 	/// <summary>
 	/// Token and base URL control only; the endpoints are on the class.
 	/// </summary>
-	public interface ISportyApi
+	public partial interface ISportyApi
 	{
-		void SetToken(IToken token);
 		void UpdateBaseUrl(string baseUrl);
 	}
 

@@ -1,5 +1,4 @@
 using SynoNo.Core.Models.Files;
-using SynoNo.Core.Models.Video;
 using SynoNo.Data.PersistenceModels;
 using System;
 using System.Threading.Tasks;

@@ -98,7 +98,7 @@ namespace SynoNo.Data.Managers
                 TeamId = lastHighlight?.TeamId,
                 TeamName = lastHighlight?.TeamName ?? "",
                 TagsCsv = "",
-                Mode = HighlightType.Bottom,
+                Mode = HighlightType.UserActionRequired,
                 CreatedOnUtc = DateTime.UtcNow,
                 IsProcessing = true,
                 AppRelativeThumbImagePath = "videoplaceholder.png"
@@ -377,7 +377,7 @@ namespace SynoNo.Data.Managers
             }
 
             // Only top-down highlights are uploaded
-            if (highlight.Mode != HighlightType.TopDown)
+            if (highlight.Mode != HighlightType.Kept)
             {
                 return;
             }
@@ -485,7 +485,7 @@ namespace SynoNo.Data.Managers
         public async Task UploadAllHighlights()
         {
             var highlights = _highlightStore
-                .Query(x => !x.CloudId.HasValue && x.Mode == HighlightType.TopDown)
+                .Query(x => !x.CloudId.HasValue && x.Mode == HighlightType.Kept)
                 .OrderByDescending(x => x.Id);
             foreach (var highlight in highlights)
             {

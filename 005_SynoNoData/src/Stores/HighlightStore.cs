@@ -1,8 +1,6 @@
 using System.Linq;
 using Xamarin.Forms;
 using System.Linq.Expressions;
-using SynoNo.Core.Utilities;
-using SynoNo.Core.Models.Logging;
 using SynoNo.Core.Extensions;
 using SynoNo.Data.PersistenceModels;
 using SynoNo.Data.Abstractions;

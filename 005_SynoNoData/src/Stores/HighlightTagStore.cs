@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 using System.Linq.Expressions;
-using SynoNo.Core.Utilities;
-using SynoNo.Core.Models.Logging;
 using SynoNo.Core.Extensions;
 using SynoNo.Data.PersistenceModels;
 using SynoNo.Data.Abstractions;

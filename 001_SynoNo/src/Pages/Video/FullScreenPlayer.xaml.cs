@@ -13,7 +13,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SynoNo.Extensions;
-using SynoNo.Settings.SettingsDefinitions;
 using SynoNo.Core.Enums;
 
 namespace SynoNo.Pages.Video

@@ -5,7 +5,6 @@ using SynoNo.Extensions;
 using Plugin.MediaManager;
 using Plugin.MediaManager.Abstractions.Enums;
 using Xamarin.Forms;
-using SynoNo.Renderers;
 using Xamarin.Essentials;
 using SynoNo.Services;
 
