@@ -5,6 +5,158 @@ namespace SynoNo.Droid {
         
         public partial class Styleable {
             
+            public static int[] ActionBar;
+            
+            public static int[] ActionBarLayout;
+            
+            public static int[] ActionMenuItemView;
+            
+            public static int[] ActionMenuView;
+            
+            public static int[] ActionMode;
+            
+            public static int[] ActivityChooserView;
+            
+            public static int[] AlertDialog;
+            
+            public static int[] AnimatedStateListDrawableCompat;
+            
+            public static int[] AnimatedStateListDrawableItem;
+            
+            public static int[] AnimatedStateListDrawableTransition;
+            
+            public static int[] AppBarLayout;
+            
+            public static int[] AppBarLayoutStates;
+            
+            public static int[] AppBarLayout_Layout;
+            
+            public static int[] AppCompatImageView;
+            
+            public static int[] AppCompatSeekBar;
+            
+            public static int[] AppCompatTextHelper;
+            
+            public static int[] AppCompatTextView;
+            
+            public static int[] AppCompatTheme;
+            
+            public static int[] BottomAppBar;
+            
+            public static int[] BottomNavigationView;
+            
+            public static int[] BottomSheetBehavior_Layout;
+            
+            public static int[] ButtonBarLayout;
+            
+            public static int[] CardView;
+            
+            public static int[] Chip;
+            
+            public static int[] ChipGroup;
+            
+            public static int[] CirclePageIndicator;
+            
+            public static int[] CollapsingToolbarLayout;
+            
+            public static int[] CollapsingToolbarLayout_Layout;
+            
+            public static int[] ColorStateListItem;
+            
+            public static int[] CompoundButton;
+            
+            public static int[] CoordinatorLayout;
+            
+            public static int[] CoordinatorLayout_Layout;
+            
+            public static int[] DesignTheme;
+            
+            public static int[] DrawerArrowToggle;
+            
+            public static int[] FloatingActionButton;
+            
+            public static int[] FloatingActionButton_Behavior_Layout;
+            
+            public static int[] FlowLayout;
+            
+            public static int[] FontFamily;
+            
+            public static int[] FontFamilyFont;
+            
+            public static int[] ForegroundLinearLayout;
+            
+            public static int[] GradientColor;
+            
+            public static int[] GradientColorItem;
+            
+            public static int[] LinearLayoutCompat;
+            
+            public static int[] LinearLayoutCompat_Layout;
+            
+            public static int[] ListPopupWindow;
+            
+            public static int[] MaterialButton;
+            
+            public static int[] MaterialCardView;
+            
+            public static int[] MaterialComponentsTheme;
+            
+            public static int[] MenuGroup;
+            
+            public static int[] MenuItem;
+            
+            public static int[] MenuView;
+            
+            public static int[] NavigationView;
+            
+            public static int[] PopupWindow;
+            
+            public static int[] PopupWindowBackgroundState;
+            
+            public static int[] ProgressWheel;
+            
+            public static int[] RecycleListView;
+            
+            public static int[] RecyclerView;
+            
+            public static int[] ScrimInsetsFrameLayout;
+            
+            public static int[] ScrollingViewBehavior_Layout;
+            
+            public static int[] SearchView;
+            
+            public static int[] Snackbar;
+            
+            public static int[] SnackbarLayout;
+            
+            public static int[] Spinner;
+            
+            public static int[] StateListDrawable;
+            
+            public static int[] StateListDrawableItem;
+            
+            public static int[] SwitchCompat;
+            
+            public static int[] TabItem;
+            
+            public static int[] TabLayout;
+            
+            public static int[] TextAppearance;
+            
+            public static int[] TextInputLayout;
+            
+            public static int[] ThemeEnforcement;
+            
+            public static int[] Toolbar;
+            
+            public static int[] View;
+            
+            public static int[] ViewBackgroundHelper;
+            
+            public static int[] ViewPagerIndicator;
+            
+            public static int[] ViewStubCompat;
+            
             static Styleable() {
                 ActionBar = new int[] {
                     2130903101,
@@ -862,6 +1014,84 @@ namespace SynoNo.Droid {
             }
             
             private Styleable() {
+            }
+        }
+        
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7f070000
+            public const int artboard4 = 2131165184;
+            
+            // aapt resource value: 0x7f070001
+            public const int background_green = 2131165185;
+            
+            // aapt resource value: 0x7f070002
+            public const int bg_blur = 2131165186;
+            
+            // aapt resource value: 0x7f070003
+            public const int downloadwhite = 2131165187;
+            
+            // aapt resource value: 0x7f070004
+            public const int filter = 2131165188;
+            
+            // aapt resource value: 0x7f070005
+            public const int hand_waving = 2131165189;
+            
+            // aapt resource value: 0x7f070006
+            public const int menu = 2131165190;
+            
+            // aapt resource value: 0x7f070007
+            public const int progressring = 2131165191;
+            
+            // aapt resource value: 0x7f070008
+            public const int recordbutton = 2131165192;
+            
+            // aapt resource value: 0x7f070009
+            public const int rotate_phone = 2131165193;
+            
+            // aapt resource value: 0x7f07000a
+            public const int slomo = 2131165194;
+            
+            // aapt resource value: 0x7f07000b
+            public const int slomoon = 2131165195;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {
+            }
+        }
+        
+        public partial class Id {
+            
+            // aapt resource value: 0x7f080000
+            public const int recordBtn = 2131230720;
+            
+            // aapt resource value: 0x7f080001
+            public const int textureView = 2131230721;
+            
+            // aapt resource value: 0x7f080002
+            public const int videothumb = 2131230722;
+            
+            static Id() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Id() {
+            }
+        }
+        
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f0b0000
+            public const int highlightscene = 2131427328;
+            
+            static Layout() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {
             }
         }
         

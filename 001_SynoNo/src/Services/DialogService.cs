@@ -30,7 +30,7 @@ namespace SynoNo.Services
                 case ArcInputType.Number:
                     type = InputType.Number;
                     break;
-                case ArcInputType.Decimal:
+                case ArcInputType.DecimalNumber:
                     type = InputType.DecimalNumber;
                     break;
                 case ArcInputType.Password:

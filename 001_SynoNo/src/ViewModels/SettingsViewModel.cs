@@ -207,7 +207,7 @@ namespace SynoNo.ViewModels
             store.Add(new Highlight
             {
                 Name              = "Highlight 1",
-                Mode              = HighlightType.Tag,
+                Mode              = HighlightType.UserActionRequired,
                 CloudThumbUrl     = "https://www.mdx.ac.uk/__data/assets/image/0021/16581/The-science-of-sport-thumb.JPG",
                 CreatedOnUtc      = DateTime.UtcNow,
                 CloudUrl          = testVideoUrl
@@ -216,7 +216,7 @@ namespace SynoNo.ViewModels
             store.Add(new Highlight
             {
                 Name              = "Highlight 2",
-                Mode              = HighlightType.Tag,
+                Mode              = HighlightType.UserActionRequired,
                 CloudThumbUrl     = "https://www.imperial.ac.uk/ImageCropToolT4/imageTool/uploaded-images/IMG_4616--tojpeg_1507902853636_x2.jpg",
                 CreatedOnUtc      = DateTime.UtcNow,
                 CloudUrl          = testVideoUrl
@@ -226,7 +226,7 @@ namespace SynoNo.ViewModels
             {
                 Name              = "Highlight 3",
                 Organisation      = "Juniorhawks",
-                Mode              = HighlightType.Player,
+                Mode              = HighlightType.Kept,
                 CloudThumbUrl     = "https://www.northcross.school.nz/files/5015/0602/8523/Champions_-_Copy.JPG",
                 CreatedOnUtc      = DateTime.UtcNow,
                 CloudUrl          = testVideoUrl

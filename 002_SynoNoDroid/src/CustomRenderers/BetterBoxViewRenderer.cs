@@ -8,6 +8,8 @@ using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Content;
 
+[assembly: ExportRenderer(typeof(BetterBoxView), typeof(SynoNo.Droid.CustomRenderers.BetterBoxViewRenderer))]
+
 namespace SynoNo.Droid.CustomRenderers
 {
     public partial class BetterBoxViewRenderer : Xamarin.Forms.Platform.Android.BoxRenderer

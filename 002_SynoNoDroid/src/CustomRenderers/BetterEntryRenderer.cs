@@ -8,6 +8,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using EntryExt = Xamarin.Forms.Platform.Android.ViewExtensions;
 
+[assembly: ExportRenderer(typeof(BetterEntry), typeof(SynoNo.Droid.CustomRenderers.BetterEntryRenderer))]
+
 namespace SynoNo.Droid.CustomRenderers
 {
     public class BetterEntryRenderer : Xamarin.Forms.Platform.Android.EntryRenderer

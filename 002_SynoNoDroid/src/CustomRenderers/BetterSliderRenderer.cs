@@ -8,6 +8,8 @@ using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Content;
 
+[assembly: ExportRenderer(typeof(BetterSlider), typeof(SynoNo.Droid.CustomRenderers.BetterSliderRenderer))]
+
 namespace SynoNo.Droid.CustomRenderers
 {
     public class BetterSliderRenderer : Xamarin.Forms.Platform.Android.SliderRenderer

@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(SynoNo.Views.LandscapeContentPage), typeof(SynoNo.Droid.CustomRenderers.LandscapeContentPageRenderer))]
+
 namespace SynoNo.Droid.CustomRenderers
 {
     /// <summary>

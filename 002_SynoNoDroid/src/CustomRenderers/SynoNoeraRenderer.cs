@@ -25,6 +25,8 @@ using File = System.IO.File;
 using Math = System.Math;
 using Random = System.Random;
 
+[assembly: ExportRenderer(typeof(SynoNoera), typeof(SynoNo.Droid.CustomRenderers.SynoNoeraRenderer))]
+
 namespace SynoNo.Droid.CustomRenderers
 {
     /// <summary>
@@ -252,7 +254,7 @@ namespace SynoNo.Droid.CustomRenderers
             // the player does not return to this screen.
             await _page.NavigationService.PushAsync(
                 new FullScreenPlayer(_recentProcessedHighlight.FileLocations().Item1.FullFilePath, 
-                    _recentProcessedHighlight.Id, Core.Enums.VideoPlayerCloseAction.RemoveFromNavStack, 
+                    _recentProcessedHighlight.Id, Core.Enums.VideoPlayerCloseAction.OpenEditHighlight, 
                     true), false, false);
             _page.NavigationService.RemovePageUnderCurrent();
         }

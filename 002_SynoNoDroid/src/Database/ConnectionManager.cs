@@ -2,6 +2,8 @@ using System;
 using SynoNo.Data;
 using SQLite;
 
+[assembly: Xamarin.Forms.Dependency(typeof(SynoNo.Droid.Database.ConnectionManager))]
+
 namespace SynoNo.Droid.Database
 {
     public class ConnectionManager : IConnectionManager

@@ -3,6 +3,8 @@ using Android.Views.InputMethods;
 using SynoNo.Core.Abstractions;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(SynoNo.Droid.VideoProcessing.DroidKeyboardHelper))]
+
 namespace SynoNo.Droid.VideoProcessing
 {
     public class DroidKeyboardHelper : IKeyboardHelper

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using SynoNo.Core;
 using SynoNo.Core.Extensions;
 using SynoNo.Core.Models.Files;
 using SynoNo.Data.Abstractions;
@@ -7,6 +9,8 @@ using SynoNo.Droid.Utils;
 using Android.Media;
 using System.IO;
 using System.Threading.Tasks;
+
+[assembly: Xamarin.Forms.Dependency(typeof(SynoNo.Droid.VideoProcessing.VideoProcessor))]
 
 namespace SynoNo.Droid.VideoProcessing
 {
@@ -100,6 +104,15 @@ namespace SynoNo.Droid.VideoProcessing
 
         public void DeleteOrphanedFiles(string[] relFilePaths)
         {
+            // Deletes the highlight videos that no highlight row names; thumbnails share the folder
+            // and are left alone.
+            var path = Path.Combine(AndroidVideo.GetMyDocumentsPath(), AppSettings.HighlightVideoFolderName);
+            if (!Directory.Exists(path)) return;
+            var kept = relFilePaths.Where(x => !x.IsNullOrWhiteSpace()).Select(x => GetFileLocation(x).FullFilePath);
+            foreach (var file in Directory.GetFiles(path, "*.mp4").Except(kept))
+            {
+                DeleteFile(file);
+            }
         }
 
 

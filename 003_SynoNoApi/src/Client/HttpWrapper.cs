@@ -46,6 +46,8 @@ namespace SynoNo.Api.Client
 			client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 			client.DefaultRequestHeaders.Add("apikey", ApiKey);
 			client.DefaultRequestHeaders.Add("DeviceId", _deviceIdService.Id);
+			if (_token != null)
+				client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", _token.AccessToken);
             
 			return client;
 		}
@@ -217,7 +219,7 @@ namespace SynoNo.Api.Client
 		}
 
 		/// <summary>
-		/// Stored only; GetClient does not add it to the requests shown.
+		/// GetClient sends it as the Bearer Authorization header of every request.
 		/// </summary>
 		public void SetToken(IToken token)
 		{
@@ -279,6 +281,7 @@ namespace SynoNo.Api.Client
 			// Exact text match, ignoring case; any other wording falls through to ApiException.
 			if (error.Message?.Equals("Attempted to perform an unauthorized operation.", StringComparison.CurrentCultureIgnoreCase) ?? false)
 			{
+				AuthorizationFailed?.Invoke(this, EventArgs.Empty);
 				throw new ApiUnathorizedException();
 			}
 

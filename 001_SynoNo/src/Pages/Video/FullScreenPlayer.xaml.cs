@@ -162,7 +162,7 @@ namespace SynoNo.Pages.Video
             // Pop first, so rotating never leads to submit.
             if (e.DisplayInfo.Orientation == DisplayOrientation.Portrait)
             {
-                if (_vm.OnCloseAction == VideoPlayerCloseAction.ShowSubmit)
+                if (_vm.OnCloseAction == VideoPlayerCloseAction.OpenEditHighlight)
                 {
                     _vm.OnCloseAction = VideoPlayerCloseAction.Pop;
                 }
@@ -270,7 +270,7 @@ namespace SynoNo.Pages.Video
 
         private void VmOnVideoStateChanged(object sender, VideoStateChanged e)
         {
-            if (e.VideoState == VideoState.Out || e.VideoState == VideoState.Paused)
+            if (e.VideoState == VideoState.Stopped || e.VideoState == VideoState.Paused)
             {
                 HidePlayerControls();
             }

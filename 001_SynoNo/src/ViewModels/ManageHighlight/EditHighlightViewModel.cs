@@ -28,6 +28,8 @@ using Xamarin.Forms;
 
 namespace SynoNo.ViewModels.ManageHighlight
 {
+    using Organisation = SynoNo.Data.PersistenceModels.Organisation;
+
     /// <summary>
     /// View model for the edit-highlight screen: loads a stored highlight into bindable fields,
     /// lets the user change name, organisation, team and tags, and on save writes the record back,
@@ -120,7 +122,7 @@ namespace SynoNo.ViewModels.ManageHighlight
 
         public async Task PlayVideoFullScreenAsync()
         {
-            await NavigationService.PushAsync(new FullScreenPlayer(VideoPath, Highlight.Id), false, true);
+            await NavigationService.PushAsync(new FullScreenPlayer(VideoPath, Highlight.Id, VideoPlayerCloseAction.Pop), false, true);
         }
 
         private IMediaManager MediaManager => CrossMediaManager.Current;
@@ -300,7 +302,7 @@ namespace SynoNo.ViewModels.ManageHighlight
             highlight.TeamName = Team ?? "";
             highlight.Name = Name;
 
-            highlight.Mode = HighlightType.Saved;
+            highlight.Mode = HighlightType.Kept;
 
             // string.Join never returns null, so the fallback has no effect. An empty tag list
             // gives "".
@@ -550,7 +552,7 @@ namespace SynoNo.ViewModels.ManageHighlight
                 // load.
                 var tags = _highlightManager.GetHighlightTags(Highlight.Id);
                 Tags = new ObservableCollection<HighlightTag>(tags);
-                if (value.Mode == HighlightType.Manual)
+                if (value.Mode == HighlightType.UserActionRequired)
                 {
                     Title = "Save or Delete";
                 }

@@ -263,14 +263,14 @@ namespace SynoNo.ViewModels.ManageHighlight
 
 
             var highlights = _highlightManager.GetHighlights().Where(x =>
-                x.Mode == HighlightType.Singular &&
+                x.Mode == HighlightType.Kept &&
                 x.Id != HighlightId);
             Highlights = new ObservableCollection<Data.PersistenceModels.Highlight>(highlights);
         }
 
         public async Task PlayVideoAsync(bool wasRotated)
         {
-            await NavigationService.PushAsync(new FullScreenPlayer(VideoPath, HighlightId, VideoPlayerCloseAction.Stop,
+            await NavigationService.PushAsync(new FullScreenPlayer(VideoPath, HighlightId, VideoPlayerCloseAction.Pop,
                 !wasRotated));
         }
 

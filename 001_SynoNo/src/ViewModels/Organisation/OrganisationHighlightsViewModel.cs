@@ -122,12 +122,12 @@ namespace SynoNo.ViewModels.Organisation
         {
             // Highlights still processing, of Unknown mode, or placeholder rows added by
             // Highlights do nothing when tapped.
-            if (highlight.IsProcessing || highlight.Mode == HighlightType.Unknown)
+            if (highlight.IsProcessing || highlight.Mode == HighlightType.Dummy)
                 return;
 
-            if (highlight.Mode == HighlightType.Shared)
+            if (highlight.Mode == HighlightType.Kept)
                 await NavigationService.PushAsync(new ManageAndShare(highlight.Id));
-            else if (highlight.Mode == HighlightType.Recorded)
+            else if (highlight.Mode == HighlightType.UserActionRequired)
                 await NavigationService.PushAsync(new EditHighlight(highlight));
         }
 

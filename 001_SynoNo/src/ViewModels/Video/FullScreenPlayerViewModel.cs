@@ -127,7 +127,7 @@ namespace SynoNo.ViewModels.Video
         private async Task Step(int steps)
         {
             await _mediaManager.VideoPlayer.StepFrame(steps);
-            VideoStateChanged?.Invoke(this, new VideoStateChanged(VideoState.Stepping));
+            VideoStateChanged?.Invoke(this, new VideoStateChanged(VideoState.Frame));
         }
 
         private Command _stepFowardCommand;
@@ -168,11 +168,11 @@ namespace SynoNo.ViewModels.Video
         {
             switch (OnCloseAction)
             {
-                    case VideoPlayerCloseAction.EditHighlight:
+                    case VideoPlayerCloseAction.OpenEditHighlight:
                     await NavigationService.PushAsync(new EditHighlight(HighlightId), false, true);
                     NavigationService.RemovePageUnderCurrent();
                     break;
-                    case VideoPlayerCloseAction.RecordHighlight:
+                    case VideoPlayerCloseAction.OpenSynoNoera:
                     await NavigationService.PushAsync(new SynoNoera(), false, true);
                     NavigationService.RemovePageUnderCurrent();
                     break;
