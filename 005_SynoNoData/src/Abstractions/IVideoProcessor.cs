@@ -13,8 +13,8 @@ namespace SynoNo.Data.Abstractions
         /// <summary>
         /// The flag reports success; the location is only read when it is true.
         /// </summary>
-        Task<(bool, FileLocation)> CreateHighlightAsync(HighlightQueue queuedItem);
-        (bool, FileLocation) CreateThumbFromVideo(string videoFile);
+        Task<(bool fileCreated, FileLocation fileProcessing)> CreateHighlightAsync(HighlightQueue queuedItem);
+        (bool createThumb, FileLocation thumbFile) CreateThumbFromVideo(string videoFile);
         void ExportToGallery(string videoFile, Action<bool> callBack);
         bool FileExists(string file);
         FileLocation GetFileLocation(string appRelativePath);

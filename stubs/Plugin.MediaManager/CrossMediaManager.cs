@@ -1,0 +1,165 @@
+// Stand-in for the Plugin.MediaManager package (media player): a player that keeps its file, status
+// and position and raises its events when they change. It decodes nothing and runs no clock, so the
+// position moves only by Seek/StepFrame/Stop; Duration is zero unless a caller playing the device sets it.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Plugin.MediaManager.Abstractions;
+using Plugin.MediaManager.Abstractions.EventArguments;
+using Plugin.MediaManager.Abstractions.Implementations;
+
+namespace Plugin.MediaManager
+{
+    public static class CrossMediaManager
+    {
+        private static readonly Lazy<MediaManagerImplementation> _current = new Lazy<MediaManagerImplementation>(() => new MediaManagerImplementation());
+
+        public static IMediaManager Current => _current.Value;
+    }
+
+    public class MediaManagerImplementation : IMediaManager, IVideoPlayer
+    {
+        /// <summary>
+        /// Length of one frame for StepFrame (30 frames a second).
+        /// </summary>
+        private static readonly TimeSpan _frame = TimeSpan.FromSeconds(1.0 / 30);
+
+        private MediaFile _file;
+
+        public MediaPlayerStatus Status { get; private set; }
+
+        public TimeSpan Position { get; private set; }
+
+        /// <summary>
+        /// Length of the loaded clip; settable by a caller playing the device, as nothing is decoded.
+        /// </summary>
+        public TimeSpan Duration { get; set; }
+
+        /// <summary>
+        /// Last speed asked for through PlaySpeed.
+        /// </summary>
+        public PlaySpeed Speed { get; private set; }
+
+        public IPlaybackController PlaybackController => this;
+
+        public IVideoPlayer VideoPlayer => this;
+
+        public event EventHandler<StatusChangedEventArgs> StatusChanged;
+
+        public event EventHandler<PlayingChangedEventArgs> PlayingChanged;
+
+        public event EventHandler<MediaFinishedEventArgs> MediaFinished;
+
+        public event EventHandler<MediaFailedEventArgs> MediaFailed;
+
+        /// <summary>
+        /// Loads the file from the start; a local file that does not exist fails.
+        /// </summary>
+        public Task Play(MediaFile file)
+        {
+            _file = file;
+            SetPosition(TimeSpan.Zero);
+            if (!CanOpen(file?.Url))
+            {
+                SetStatus(MediaPlayerStatus.Failed);
+                MediaFailed?.Invoke(this, new MediaFailedEventArgs(file, "File not found"));
+                return Task.CompletedTask;
+            }
+
+            SetStatus(MediaPlayerStatus.Playing);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Resumes the loaded file; without one there is nothing to play.
+        /// </summary>
+        public Task Play()
+        {
+            if (_file != null)
+            {
+                SetStatus(MediaPlayerStatus.Playing);
+            }
+            return Task.CompletedTask;
+        }
+
+        public Task Pause()
+        {
+            SetStatus(MediaPlayerStatus.Paused);
+            return Task.CompletedTask;
+        }
+
+        public Task Stop()
+        {
+            SetStatus(MediaPlayerStatus.Stopped);
+            SetPosition(TimeSpan.Zero);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Seeking to or past the end of a clip of known length finishes it.
+        /// </summary>
+        public Task Seek(TimeSpan position)
+        {
+            if (position < TimeSpan.Zero)
+            {
+                position = TimeSpan.Zero;
+            }
+
+            var finished = Duration > TimeSpan.Zero && position >= Duration;
+            SetPosition(finished ? Duration : position);
+            if (finished)
+            {
+                MediaFinished?.Invoke(this, new MediaFinishedEventArgs(_file));
+            }
+            return Task.CompletedTask;
+        }
+
+        public Task PlaySpeed(PlaySpeed speed)
+        {
+            Speed = speed;
+            return Task.CompletedTask;
+        }
+
+        public Task StepFrame(int steps) => Seek(Position + TimeSpan.FromTicks(_frame.Ticks * steps));
+
+        private void SetStatus(MediaPlayerStatus status)
+        {
+            if (Status == status)
+            {
+                return;
+            }
+
+            Status = status;
+            StatusChanged?.Invoke(this, new StatusChangedEventArgs(status));
+        }
+
+        private void SetPosition(TimeSpan position)
+        {
+            if (Position == position)
+            {
+                return;
+            }
+
+            Position = position;
+            var progress = Duration > TimeSpan.Zero ? position.TotalMilliseconds / Duration.TotalMilliseconds : 0;
+            PlayingChanged?.Invoke(this, new PlayingChangedEventArgs(progress, position, Duration));
+        }
+
+        /// <summary>
+        /// Remote addresses are taken as reachable; local paths and file:// addresses must exist.
+        /// </summary>
+        private static bool CanOpen(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+            {
+                return false;
+            }
+
+            if (Uri.TryCreate(url, UriKind.Absolute, out var uri))
+            {
+                return !uri.IsFile || File.Exists(uri.LocalPath);
+            }
+            return File.Exists(url);
+        }
+    }
+}
