@@ -1,0 +1,25 @@
+using System.Threading.Tasks;
+using SynoNo.Core;
+using SynoNo.Pages;
+using SynoNo.Pages.Organisation;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace SynoNo.Tests.Jobs
+{
+    public class FirstStartTests
+    {
+        [Fact]
+        public async Task FirstStart_ShowsPermissions_ThenFindOrganisationOnceGranted()
+        {
+            await using var phone = await Phone.StartAsync(permissionsDone: false);
+
+            var permissions = Assert.IsType<Permissions>(phone.Shown);
+            Phone.Tap(permissions, "Ok, got it");
+
+            var find = await phone.WaitForPage<FindOrganisation>();
+            Assert.Equal("Find Club or School", find.Title);
+            Assert.True(Preferences.ContainsKey(AppSettings.PermissionsCompleteKey));
+        }
+    }
+}
