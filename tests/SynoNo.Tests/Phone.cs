@@ -61,6 +61,18 @@ namespace SynoNo.Tests
             return phone;
         }
 
+        /// <summary>
+        /// Rows the phone already holds, written to the app's own database file; call it in
+        /// beforeLaunch for what a phone that has been used would have stored.
+        /// </summary>
+        public static void Store<T>(params T[] rows) where T : new()
+        {
+            var connection = new SynoNo.Droid.Database.ConnectionManager().NewConnection();
+            connection.CreateTable<T>();
+            connection.InsertAll(rows);
+            connection.Close();
+        }
+
         /// <summary>The page on screen: the drawer's detail and a navigation page's current page.</summary>
         public Page Shown
         {

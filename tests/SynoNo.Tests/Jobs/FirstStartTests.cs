@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using SynoNo.Core;
+using SynoNo.Data.PersistenceModels;
 using SynoNo.Pages;
 using SynoNo.Pages.Organisation;
 using Xamarin.Essentials;
@@ -20,6 +21,16 @@ namespace SynoNo.Tests.Jobs
             var find = await phone.WaitForPage<FindOrganisation>();
             Assert.Equal("Find Club or School", find.Title);
             Assert.True(Preferences.ContainsKey(AppSettings.PermissionsCompleteKey));
+        }
+
+        [Fact]
+        public async Task LaterStart_WithAStoredOrganisation_ShowsHighlightsWithTheDrawer()
+        {
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
+                Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" }));
+
+            await phone.WaitForPage<OrganisationHighlights>();
+            Assert.IsType<MainDrawer>(((Xamarin.Forms.MasterDetailPage) Xamarin.Forms.Application.Current.MainPage).Master);
         }
     }
 }
