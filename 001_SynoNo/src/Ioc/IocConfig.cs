@@ -116,6 +116,9 @@ namespace SynoNo.Ioc
             builder.RegisterType<AccountService>()
                 .As<IAccountService>();
 
+            builder.RegisterType<PurchaseService>()
+                .As<IPurchaseService>();
+
             builder.RegisterType<DialogService>()
                 .As<IDialogService>();
 
