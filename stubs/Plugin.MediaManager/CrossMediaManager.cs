@@ -24,7 +24,17 @@ namespace Plugin.MediaManager
         /// </summary>
         private static readonly TimeSpan _frame = TimeSpan.FromSeconds(1.0 / 30);
 
+        /// <summary>
+        /// How long opening a file takes.
+        /// </summary>
+        private static readonly TimeSpan _opening = TimeSpan.FromMilliseconds(50);
+
         private MediaFile _file;
+
+        /// <summary>
+        /// Counts the Play, Pause and Stop requests, so an opening overtaken by a later one is dropped.
+        /// </summary>
+        private int _requests;
 
         public MediaPlayerStatus Status { get; private set; }
 
@@ -53,21 +63,29 @@ namespace Plugin.MediaManager
         public event EventHandler<MediaFailedEventArgs> MediaFailed;
 
         /// <summary>
-        /// Loads the file from the start; a local file that does not exist fails.
+        /// Loads the file from the start. As on a phone, the file opens after the call has returned
+        /// (a moment later) and only then is Playing reported; a local file that does not exist fails.
+        /// A Play, Pause or Stop asked for before then wins over the opening.
         /// </summary>
-        public Task Play(MediaFile file)
+        public async Task Play(MediaFile file)
         {
             _file = file;
             SetPosition(TimeSpan.Zero);
+            var request = ++_requests;
+            await Task.Delay(_opening);
+            if (request != _requests)
+            {
+                return;
+            }
+
             if (!CanOpen(file?.Url))
             {
                 SetStatus(MediaPlayerStatus.Failed);
                 MediaFailed?.Invoke(this, new MediaFailedEventArgs(file, "File not found"));
-                return Task.CompletedTask;
+                return;
             }
 
             SetStatus(MediaPlayerStatus.Playing);
-            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -75,6 +93,7 @@ namespace Plugin.MediaManager
         /// </summary>
         public Task Play()
         {
+            _requests++;
             if (_file != null)
             {
                 SetStatus(MediaPlayerStatus.Playing);
@@ -84,12 +103,14 @@ namespace Plugin.MediaManager
 
         public Task Pause()
         {
+            _requests++;
             SetStatus(MediaPlayerStatus.Paused);
             return Task.CompletedTask;
         }
 
         public Task Stop()
         {
+            _requests++;
             SetStatus(MediaPlayerStatus.Stopped);
             SetPosition(TimeSpan.Zero);
             return Task.CompletedTask;
