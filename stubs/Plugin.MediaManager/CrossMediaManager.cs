@@ -63,13 +63,14 @@ namespace Plugin.MediaManager
         public event EventHandler<MediaFailedEventArgs> MediaFailed;
 
         /// <summary>
-        /// Loads the file from the start. As on a phone, the file opens after the call has returned
-        /// (a moment later) and only then is Playing reported; a local file that does not exist fails.
-        /// A Play, Pause or Stop asked for before then wins over the opening.
+        /// Stops what is loaded and loads the file from the start. As on a phone, the file opens after
+        /// the call has returned (a moment later) and only then is Playing reported; a local file that
+        /// does not exist fails. A Play, Pause or Stop asked for before then wins over the opening.
         /// </summary>
         public async Task Play(MediaFile file)
         {
             _file = file;
+            SetStatus(MediaPlayerStatus.Stopped);
             SetPosition(TimeSpan.Zero);
             var request = ++_requests;
             await Task.Delay(_opening);
