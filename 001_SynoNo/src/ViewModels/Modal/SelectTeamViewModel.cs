@@ -61,7 +61,7 @@ namespace SynoNo.ViewModels.Modal
 			foreach (var j in Teams.SelectMany(x => x))
 			{
 				j.IsSelected = false;
-				if (j.TeamId == team.TeamId)
+				if (j.Id == team.Id)
 				{
 					j.IsSelected = true;
 				}
