@@ -19,6 +19,7 @@ using SynoNo.Pages.Picker;
 using SynoNo.ViewModels.ManageHighlight;
 using SynoNo.ViewModels.Modal;
 using SynoNo.ViewModels.Organisation;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -29,7 +30,7 @@ namespace SynoNo.Tests.Jobs
         [Fact]
         public async Task EditHighlight_PicksOrganisationTeamAndTag_SaveKeepsExportsAndUploads()
         {
-            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
+            await using var phone = await StartWithClips(_ =>
             {
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
                 Phone.Store(Clip(1, "Highlight 1", HighlightType.UserActionRequired));
@@ -38,7 +39,7 @@ namespace SynoNo.Tests.Jobs
             var edit = await Open<EditHighlight>(phone, 1);
             var vm = (EditHighlightViewModel) edit.BindingContext;
             Assert.Equal(("Save or Delete", "Highlight 1", false), (vm.Title, vm.Name, vm.CanSave));
-            await Phone.WaitUntil(() => vm.PlayerStatus == MediaPlayerStatus.Paused);
+            await Phone.WaitUntil(() => vm.PlayerStatus == MediaPlayerStatus.Paused && vm.Organisations != null);
 
             vm.SelectOrganisationCommand.Execute(null);
             await Phone.WaitUntil(() => vm.CanPickTeam && vm.CanSave);
@@ -55,12 +56,14 @@ namespace SynoNo.Tests.Jobs
             await phone.WaitForPage<EditHighlight>();
             Assert.Equal("U16 A", vm.Team);
 
-            vm.OpenTaggingCommand.Execute(null);
+            Phone.Find<StackLayout>(edit).SelectMany(s => s.GestureRecognizers).OfType<TapGestureRecognizer>()
+                .Single(t => t.Command == vm.OpenTaggingCommand).Command.Execute(null);
             var tagBox = edit.FindByName<dotMorten.Xamarin.Forms.AutoSuggestBox>("TagSearch");
             Phone.Find<Entry>(tagBox).Single().Text = "tr";
             await Phone.WaitUntil(() => vm.TagSuggestions.Any());
             Phone.Find<ListView>(tagBox).Single().SelectedItem = vm.TagSuggestions.Single(t => t.Name == "Try");
             vm.CloseTaggingCommand.Execute(null);
+            Assert.Equal("Try", Assert.Single(Phone.Find<ListView>(edit).Single(l => l.ItemsSource == vm.Tags).ItemsSource.Cast<HighlightTag>()).TagName);
             Phone.Tap(edit, "Save");
 
             await phone.WaitForPage<OrganisationHighlights>();
@@ -72,6 +75,19 @@ namespace SynoNo.Tests.Jobs
             var uploaded = (await History(phone)).Single();
             Assert.Equal(("Highlight 1", 101, 1002), (uploaded.GetProperty("Name").GetString(),
                 uploaded.GetProperty("OrganisationId").GetInt32(), uploaded.GetProperty("TeamId").GetInt32()));
+        }
+
+        /// <summary>
+        /// Phone.StartAsync clear of the apps the last phones started, which keep running: their
+        /// highlights lists clean up orphaned videos a second after appearing (in the folder of
+        /// whichever HOME is set by then) and their pages still listen to the display's rotation.
+        /// </summary>
+        internal static async Task<Phone> StartWithClips(Action<Phone> beforeLaunch)
+        {
+            await Task.Delay(1500);
+            typeof(DeviceDisplay).GetField(nameof(DeviceDisplay.MainDisplayInfoChanged), BindingFlags.Static | BindingFlags.NonPublic)
+                .SetValue(null, null);
+            return await Phone.StartAsync(beforeLaunch: beforeLaunch);
         }
 
         internal static string Personal => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
