@@ -153,6 +153,10 @@ namespace SynoNo.Tests
 
         public async ValueTask DisposeAsync()
         {
+            // The app stays in this process: its pages leave the screen, so they stop listening to
+            // the display, and the highlights list's delayed clean-up runs before the next phone.
+            Application.Current.MainPage = new ContentPage();
+            await Task.Delay(2500);
             await _server.StopAsync();
             await _server.DisposeAsync();
         }

@@ -30,7 +30,7 @@ namespace SynoNo.Tests.Jobs
         [Fact]
         public async Task EditHighlight_PicksOrganisationTeamAndTag_SaveKeepsExportsAndUploads()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
                 Phone.Store(Clip(1, "Highlight 1", HighlightType.UserActionRequired));
@@ -82,14 +82,6 @@ namespace SynoNo.Tests.Jobs
         /// highlights lists clean up orphaned videos a second after appearing (in the folder of
         /// whichever HOME is set by then) and their pages still listen to the display's rotation.
         /// </summary>
-        internal static async Task<Phone> StartWithClips(Action<Phone> beforeLaunch)
-        {
-            await Task.Delay(1500);
-            typeof(DeviceDisplay).GetField(nameof(DeviceDisplay.MainDisplayInfoChanged), BindingFlags.Static | BindingFlags.NonPublic)
-                .SetValue(null, null);
-            return await Phone.StartAsync(beforeLaunch: beforeLaunch);
-        }
-
         internal static string Personal => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
         /// <summary>A highlight row with a small video and thumbnail file, as a used phone holds them.</summary>

@@ -19,7 +19,7 @@ namespace SynoNo.Tests.Jobs
         [Fact]
         public async Task ManageAndShare_SharesTheUploadedLink_OrTheFileWithoutARealOrganisation()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
                 Phone.Store(Clip(1, "Try time", HighlightType.Kept, 101, "Riverside Rugby Club"),

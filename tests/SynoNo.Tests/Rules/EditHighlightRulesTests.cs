@@ -32,7 +32,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task SaveNeedsOrganisationAndName_AndAnotherOrganisationClearsTheTeam()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(_organisations);
                 var clip = Clip(1, "Big hit", HighlightType.UserActionRequired, 101, "Riverside Rugby Club");
@@ -62,7 +62,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task AddClubOrSchool_FindsTheOrganisation_AndReturnsToEdit()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(_organisations);
                 Phone.Store(Clip(1, "Intercept", HighlightType.UserActionRequired));
@@ -87,7 +87,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task TeamPicker_KeepsOneTeamTicked_EvenForTeamsWithoutAServerId()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(_organisations);
                 Phone.Store(Clip(1, "Step", HighlightType.UserActionRequired, 101, "Riverside Rugby Club"));
@@ -118,7 +118,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task Save_UploadsOnlyForARealOrganisationOnline_AndExportsOnce()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(_organisations);
                 var exported = Clip(1, "Offline save", HighlightType.UserActionRequired, 101, "Riverside Rugby Club");
@@ -145,7 +145,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task SavingAnUploadedOne_UpdatesTheServerCopy_DeleteAsksThenRemovesItFilesAndRow()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(_organisations);
                 Phone.Store(Clip(1, "Gone", HighlightType.Kept, 101, "Riverside Rugby Club"));
@@ -178,7 +178,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task MissingFile_AlertsAndLeaves_LandscapeOpensTheFullScreenPlayer()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(_organisations);
                 Phone.Store(Clip(1, "Here", HighlightType.UserActionRequired), Clip(2, "Lost", HighlightType.UserActionRequired));

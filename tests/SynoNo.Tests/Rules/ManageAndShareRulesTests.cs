@@ -20,7 +20,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task Share_AlertsOfflineAndInProgress_AndSharesAnUploadedLinkWithoutUploadingAgain()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
                 var uploading = Clip(2, "Uploading", HighlightType.Kept, 101, "Riverside Rugby Club");
@@ -59,7 +59,7 @@ namespace SynoNo.Tests.Rules
         [Fact]
         public async Task ThePictureAndLandscape_PlayTheShownHighlightFullScreen()
         {
-            await using var phone = await StartWithClips(_ =>
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
                 Phone.Store(Clip(1, "Kept", HighlightType.Kept, 101, "Riverside Rugby Club"));
