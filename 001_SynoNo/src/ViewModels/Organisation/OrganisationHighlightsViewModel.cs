@@ -77,6 +77,7 @@ namespace SynoNo.ViewModels.Organisation
             ClearSearchCommand = new Command(() =>
             {
                 _keyboardHelper.HideKeyboard();
+                Search = string.Empty;
                 ToggleSearch();
             });
 
