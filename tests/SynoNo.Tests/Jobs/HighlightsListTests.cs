@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CommonServiceLocator;
+using DLToolkit.Forms.Controls;
+using SynoNo.Controls;
+using SynoNo.Core.Enums;
+using SynoNo.Data.PersistenceModels;
+using SynoNo.Data.Stores;
+using SynoNo.Pages.ManageHighlight;
+using SynoNo.Pages.Organisation;
+using SynoNo.ViewModels.Organisation;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace SynoNo.Tests.Jobs
+{
+    public class HighlightsListTests : IDisposable
+    {
+        public void Dispose() => PhoneParts.CloseLastApp();
+
+        [Fact]
+        public async Task Highlights_NewestFirstPadded_Filter_TapsByMode_CleansAndWarnsOnAppearing()
+        {
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
+            {
+                PhoneParts.CloseLastApp();
+                PhoneParts.Put("HighlightVideo/kept.mp4", "HighlightVideo/orphan.mp4", "TempVideo/old.mp4");
+                Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
+                Phone.Store(
+                    new Highlight { Name = "Try at the posts", Mode = HighlightType.Kept, AppRelativeVideoPath = "HighlightVideo/kept.mp4" },
+                    new Highlight { Name = "Highlight 2", Mode = HighlightType.UserActionRequired, TagsCsv = "Tackle" });
+            });
+            var page = await phone.WaitForPage<OrganisationHighlights>();
+            var vm = (OrganisationHighlightsViewModel) page.BindingContext;
+
+            await Phone.WaitUntil(() => phone.Dialogs.Any(d => d.StartsWith("Important:")));
+            await Phone.WaitUntil(() => ServiceLocator.Current.GetInstance<ISettingsStore>().NeverWarnRotationLock);
+            await Phone.WaitUntil(() => !File.Exists(PhoneParts.Documents + "/HighlightVideo/orphan.mp4"));
+            Assert.False(File.Exists(PhoneParts.Documents + "/TempVideo/old.mp4"));
+            Assert.True(File.Exists(PhoneParts.Documents + "/HighlightVideo/kept.mp4"));
+            await Phone.WaitUntil(() => ServiceLocator.Current.GetInstance<ITagStore>().All().Any());
+            Assert.Equal(new[] { "Highlight 2", "Try at the posts", null }, vm.Highlights.Take(3).Select(h => h.Name));
+            Assert.Equal(10, vm.Highlights.Count);
+
+            vm.ToggleSearchCommand.Execute(null);
+            Assert.True(vm.IsSearchVisible);
+            var filter = Phone.Find<BetterEntry>(Phone.Find<FlowListView>(page).Single().HeaderElement).Single();
+            filter.Text = "tackle";
+            Assert.Equal(new[] { "Highlight 2", null }, vm.Highlights.Take(2).Select(h => h.Name));
+            vm.ClearSearchCommand.Execute(null);
+            Assert.Equal((false, ""), (vm.IsSearchVisible, filter.Text));
+            Assert.Equal("Try at the posts", vm.Highlights[1].Name);
+
+            TapTile(page, vm.Highlights[5]);
+            TapTile(page, vm.Highlights[1]);
+            await phone.WaitForPage<ManageAndShare>();
+            Assert.Equal(2, page.Navigation.NavigationStack.Count);
+        }
+
+        /// <summary>Taps the highlight's tile as FlowListView raises it: the tile's tap gesture.</summary>
+        private static void TapTile(Page page, Highlight highlight)
+        {
+            var rows = ((ITemplatedItemsView<Cell>) Phone.Find<FlowListView>(page).Single()).TemplatedItems.OfType<ViewCell>();
+            var tile = rows.SelectMany(c => ((Grid) c.View).Children).Single(t => t.BindingContext == highlight);
+            ((TapGestureRecognizer) tile.GestureRecognizers.Single()).Command.Execute(null);
+        }
+    }
+
+    /// <summary>
+    /// The phone's part until Phone does it: files it holds; between starts the last app closes (pages
+    /// leave, dropping rotation handlers; queued work runs out; saved properties go).
+    /// </summary>
+    internal static class PhoneParts
+    {
+        public static string Documents => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+
+        public static void Put(params string[] appRelativePaths)
+        {
+            foreach (var path in appRelativePaths.Select(p => Path.Combine(Documents, p)))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, "v");
+            }
+        }
+
+        public static void CloseLastApp()
+        {
+            var app = Application.Current;
+            if (app == null)
+            {
+                return;
+            }
+            if (app.MainPage.GetType() != typeof(ContentPage))
+            {
+                app.MainPage = new ContentPage();
+                Thread.Sleep(2500);
+                App.RotationWarningShown = false;
+            }
+            DependencyService.Get<IDeserializer>().SerializePropertiesAsync(new Dictionary<string, object>()).Wait();
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Views;
+using CommonServiceLocator;
+using SynoNo.Core.Enums;
+using SynoNo.Data.PersistenceModels;
+using SynoNo.Data.Stores;
+using SynoNo.Droid;
+using SynoNo.Pages.Organisation;
+using SynoNo.Pages.Video;
+using Xamarin.Essentials;
+using Xunit;
+using FormsPlatform = Xamarin.Forms.Platform.Android.Platform;
+
+namespace SynoNo.Tests.Jobs
+{
+    public class RecordTests : IDisposable
+    {
+        public void Dispose() => PhoneParts.CloseLastApp();
+
+        [Fact]
+        public async Task Landscape_RecordsAHighlightLikeTheLastOne_PortraitLeaves()
+        {
+            await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
+            {
+                PhoneParts.CloseLastApp();
+                Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
+                Phone.Store(new Highlight { Name = "Lineout", Mode = HighlightType.Kept, OrganisationId = 102, Organisation = "Northside Netball", TeamId = 7, TeamName = "Under 12s" });
+                Phone.Store(new HighlightTag { HighlightId = 1, TagId = 3, TagName = "Try" });
+            });
+            var highlights = await phone.WaitForPage<OrganisationHighlights>();
+            await Phone.WaitUntil(() => phone.Dialogs.Any(d => d.StartsWith("Important:"))); // after its first queue run
+            var display = ((Android.App.Activity) Xamarin.Forms.Forms.Context).WindowManager.DefaultDisplay;
+
+            display.Rotation = SurfaceOrientation.Rotation90;
+            DeviceDisplay.SetOrientation(DisplayOrientation.Landscape);
+            var camera = await phone.WaitForPage<SynoNoera>();
+            await Phone.WaitUntil(() => Directory.Exists(PhoneParts.Documents + "/TempVideo")); // recording
+            await Task.Delay(1100);
+            ((ViewGroup) FormsPlatform.GetRenderer(camera).View).FindViewById(Resource.Id.recordBtn).PerformClick();
+
+            var store = ServiceLocator.Current.GetInstance<IHighlightStore>();
+            await Phone.WaitUntil(() => store.All().Count == 2 && !store.All().Last().IsProcessing);
+            var made = store.All().Last();
+            Assert.Equal(("Highlight 2", HighlightType.UserActionRequired), (made.Name, made.Mode));
+            Assert.Equal((102, "Northside Netball", 7, "Under 12s"), (made.OrganisationId, made.Organisation, made.TeamId, made.TeamName));
+            Assert.Equal("Try", ServiceLocator.Current.GetInstance<IHighlightTagStore>().Query(t => t.HighlightId == 2).Single().TagName);
+            Assert.True(File.Exists(Path.Combine(PhoneParts.Documents, made.AppRelativeVideoPath)));
+            Assert.True(File.Exists(Path.Combine(PhoneParts.Documents, made.AppRelativeThumbImagePath)));
+
+            display.Rotation = SurfaceOrientation.Rotation0;
+            DeviceDisplay.SetOrientation(DisplayOrientation.Portrait);
+            await Phone.WaitUntil(() => phone.Shown == highlights);
+        }
+    }
+}
