@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Media;
+using CommonServiceLocator;
+using SynoNo.Data.Managers;
+using SynoNo.Data.PersistenceModels;
+using SynoNo.Data.Stores;
+using SynoNo.Tests.Jobs;
+using Xunit;
+
+namespace SynoNo.Tests.Rules
+{
+    /// <summary>
+    /// How a queued clip becomes a highlight, and what the clean-up keeps.
+    /// </summary>
+    public class HighlightQueueRulesTests : IDisposable
+    {
+        public void Dispose() => PhoneParts.CloseLastApp();
+
+        /// <summary>A recording of the given length, as the stand-in camera leaves it.</summary>
+        private static string Clip(string name, int ms)
+        {
+            var path = Path.Combine(Directory.CreateDirectory(PhoneParts.Documents + "/TempVideo").FullName, name);
+            File.WriteAllText(path, "standin-video duration=" + ms + " rotation=0\n");
+            return path;
+        }
+
+        private static string Length(Highlight highlight)
+        {
+            var retriever = new MediaMetadataRetriever();
+            retriever.SetDataSource(Path.Combine(PhoneParts.Documents, highlight.AppRelativeVideoPath));
+            return retriever.ExtractMetadata(MetadataKey.Duration);
+        }
+
+        [Fact]
+        public async Task Queue_FirstTakesTheLastOrganisation_KeepsTheLast15Seconds_ShortClipsWhole()
+        {
+            await using var phone = await Phone.StartAsync(permissionsDone: false, beforeLaunch: _ =>
+            {
+                PhoneParts.CloseLastApp();
+                Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" }, new Organisation { Id = 102, Name = "Northside Netball" });
+            });
+            var manager = ServiceLocator.Current.GetInstance<IHighlightManager>();
+
+            var longClip = Clip("long.mp4", 20000);
+            manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = longClip, RequestedHighlightLength = 15 });
+            var queued = manager.GetHighlight(1);
+            Assert.Equal(("Highlight 1", 102, "Northside Netball", true), (queued.Name, queued.OrganisationId, queued.Organisation, queued.IsProcessing));
+
+            var made = (await manager.ProcessVideoQueueAsync()).Highlights.Single();
+            Assert.Equal(("15000", false), (Length(made), manager.GetHighlight(1).IsProcessing));
+            Assert.True(File.Exists(Path.Combine(PhoneParts.Documents, made.AppRelativeThumbImagePath)));
+            Assert.False(File.Exists(longClip));
+            Assert.Empty(manager.GetQueue());
+
+            await Task.Delay(1000); // highlight files are named to the second
+            manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = Clip("short.mp4", 4000), RequestedHighlightLength = 15 });
+            made = (await manager.ProcessVideoQueueAsync()).Highlights.Single();
+            Assert.Equal("4000", Length(made));
+        }
+
+        [Fact]
+        public async Task CleanUp_KeepsTempWhileQueued_DeletesOnlyUnnamedVideos()
+        {
+            await using var phone = await Phone.StartAsync(permissionsDone: false, beforeLaunch: _ =>
+            {
+                PhoneParts.CloseLastApp();
+                Phone.Store(new Highlight { AppRelativeVideoPath = "HighlightVideo/named.mp4" }, new Highlight { IsProcessing = true });
+            });
+            PhoneParts.Put("HighlightVideo/named.mp4", "HighlightVideo/orphan.mp4", "HighlightVideo/named.jpg");
+            var temp = Clip("recording.mp4", 1000);
+            var queue = ServiceLocator.Current.GetInstance<IHighlightQueueStore>();
+            queue.Add(new HighlightQueue { HighlightId = 2, HighlightClipLastSection = temp });
+            var manager = ServiceLocator.Current.GetInstance<IHighlightManager>();
+
+            manager.CleanUp();
+            var kept = Directory.GetFiles(PhoneParts.Documents + "/HighlightVideo").Select(Path.GetFileName).OrderBy(n => n);
+            Assert.Equal(new[] { "named.jpg", "named.mp4" }, kept);
+            Assert.True(File.Exists(temp));
+
+            queue.DeleteAll();
+            manager.CleanUp();
+            Assert.False(File.Exists(temp));
+        }
+    }
+}
