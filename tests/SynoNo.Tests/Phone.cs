@@ -45,6 +45,10 @@ namespace SynoNo.Tests
             Connectivity.SetNetworkAccess(NetworkAccess.Internet);
             DeviceDisplay.SetOrientation(DisplayOrientation.Portrait);
             App.RotationWarningShown = false;
+            if (Forms.IsInitialized)
+            {
+                DependencyService.Get<IDeserializer>().SerializePropertiesAsync(new Dictionary<string, object>()).Wait();
+            }
             if (permissionsDone)
             {
                 Preferences.Set(AppSettings.PermissionsCompleteKey, true);
@@ -157,6 +161,7 @@ namespace SynoNo.Tests
             // the display, and the highlights list's delayed clean-up runs before the next phone.
             Application.Current.MainPage = new ContentPage();
             await Task.Delay(2500);
+            Directory.Delete(Environment.GetEnvironmentVariable("HOME"), true);
             await _server.StopAsync();
             await _server.DisposeAsync();
         }

@@ -20,16 +20,13 @@ using FormsPlatform = Xamarin.Forms.Platform.Android.Platform;
 
 namespace SynoNo.Tests.Jobs
 {
-    public class ControlsTests : IDisposable
+    public class ControlsTests
     {
-        public void Dispose() => PhoneParts.CloseLastApp();
-
         [Fact]
         public async Task HighlightsPage_ShowsItsControls_AndAHighlightGoesToTheGallery()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 PhoneParts.Put("HighlightVideo/kept.mp4");
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
                 Phone.Store(new Highlight { Name = "Try", Mode = HighlightType.Kept, AppRelativeVideoPath = "HighlightVideo/kept.mp4", AppRelativeThumbImagePath = "HighlightVideo/kept.jpg" });

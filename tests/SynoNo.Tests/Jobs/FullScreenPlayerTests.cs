@@ -26,7 +26,6 @@ namespace SynoNo.Tests.Jobs
         public void Dispose()
         {
             _player.Duration = TimeSpan.Zero;
-            PhoneParts.CloseLastApp();
         }
 
         [Fact]
@@ -34,7 +33,6 @@ namespace SynoNo.Tests.Jobs
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 _player.Stop(); // a fresh phone's player: stopped, at the start, of a clip 10 s long
                 _player.Duration = TimeSpan.FromSeconds(10);
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
@@ -53,7 +51,8 @@ namespace SynoNo.Tests.Jobs
 
             var page = await phone.WaitForPage<FullScreenPlayer>();
             var vm = (FullScreenPlayerViewModel) page.BindingContext;
-            Assert.Equal((2, MediaPlayerStatus.Paused), (page.Navigation.NavigationStack.Count, vm.PlayerStatus));
+            await Phone.WaitUntil(() => vm.PlayerStatus == MediaPlayerStatus.Paused);
+            Assert.Equal(2, page.Navigation.NavigationStack.Count);
             var video = (IButtonController) Phone.Find<FlexButton>(page).First(b => b.Text == null);
             video.SendClicked();
             Assert.Equal(MediaPlayerStatus.Playing, vm.PlayerStatus);

@@ -19,16 +19,13 @@ using Xunit;
 
 namespace SynoNo.Tests.Jobs
 {
-    public class HighlightsListTests : IDisposable
+    public class HighlightsListTests
     {
-        public void Dispose() => PhoneParts.CloseLastApp();
-
         [Fact]
         public async Task Highlights_NewestFirstPadded_Filter_TapsByMode_CleansAndWarnsOnAppearing()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 PhoneParts.Put("HighlightVideo/kept.mp4", "HighlightVideo/orphan.mp4", "TempVideo/old.mp4");
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
                 Phone.Store(
@@ -72,8 +69,7 @@ namespace SynoNo.Tests.Jobs
     }
 
     /// <summary>
-    /// The phone's part until Phone does it: files it holds; between starts the last app closes (pages
-    /// leave, dropping rotation handlers; queued work runs out; saved properties go).
+    /// Files the phone holds in the app's personal folder.
     /// </summary>
     internal static class PhoneParts
     {
@@ -86,22 +82,6 @@ namespace SynoNo.Tests.Jobs
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllText(path, "v");
             }
-        }
-
-        public static void CloseLastApp()
-        {
-            var app = Application.Current;
-            if (app == null)
-            {
-                return;
-            }
-            if (app.MainPage.GetType() != typeof(ContentPage))
-            {
-                app.MainPage = new ContentPage();
-                Thread.Sleep(2500);
-                App.RotationWarningShown = false;
-            }
-            DependencyService.Get<IDeserializer>().SerializePropertiesAsync(new Dictionary<string, object>()).Wait();
         }
     }
 }

@@ -16,16 +16,13 @@ using FormsPlatform = Xamarin.Forms.Platform.Android.Platform;
 
 namespace SynoNo.Tests.Jobs
 {
-    public class RecordTests : IDisposable
+    public class RecordTests
     {
-        public void Dispose() => PhoneParts.CloseLastApp();
-
         [Fact]
         public async Task Landscape_RecordsAHighlightLikeTheLastOne_PortraitLeaves()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
                 Phone.Store(new Highlight { Name = "Lineout", Mode = HighlightType.Kept, OrganisationId = 102, Organisation = "Northside Netball", TeamId = 7, TeamName = "Under 12s" });
                 Phone.Store(new HighlightTag { HighlightId = 1, TagId = 3, TagName = "Try" });

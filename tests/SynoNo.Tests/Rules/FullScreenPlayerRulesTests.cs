@@ -17,16 +17,13 @@ namespace SynoNo.Tests.Rules
     /// <summary>
     /// Where closing the full-screen player leads, and what turning the phone upright closes.
     /// </summary>
-    public class FullScreenPlayerRulesTests : IDisposable
+    public class FullScreenPlayerRulesTests
     {
-        public void Dispose() => PhoneParts.CloseLastApp();
-
         [Fact]
         public async Task Close_FollowsTheAction_PortraitClosesWithoutEdit_MissingFileLeaves()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 PhoneParts.Put("HighlightVideo/kept.mp4");
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
                 Phone.Store(new Highlight { Name = "Try", Mode = HighlightType.Kept, AppRelativeVideoPath = "HighlightVideo/kept.mp4" });

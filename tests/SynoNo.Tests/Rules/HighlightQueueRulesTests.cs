@@ -15,9 +15,8 @@ namespace SynoNo.Tests.Rules
     /// <summary>
     /// How a queued clip becomes a highlight, and what the clean-up keeps.
     /// </summary>
-    public class HighlightQueueRulesTests : IDisposable
+    public class HighlightQueueRulesTests
     {
-        public void Dispose() => PhoneParts.CloseLastApp();
 
         /// <summary>A recording of the given length, as the stand-in camera leaves it.</summary>
         private static string Clip(string name, int ms)
@@ -39,7 +38,6 @@ namespace SynoNo.Tests.Rules
         {
             await using var phone = await Phone.StartAsync(permissionsDone: false, beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" }, new Organisation { Id = 102, Name = "Northside Netball" });
             });
             var manager = ServiceLocator.Current.GetInstance<IHighlightManager>();
@@ -66,7 +64,6 @@ namespace SynoNo.Tests.Rules
         {
             await using var phone = await Phone.StartAsync(permissionsDone: false, beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 Phone.Store(new Highlight { AppRelativeVideoPath = "HighlightVideo/named.mp4" }, new Highlight { IsProcessing = true });
             });
             PhoneParts.Put("HighlightVideo/named.mp4", "HighlightVideo/orphan.mp4", "HighlightVideo/named.jpg");

@@ -15,16 +15,13 @@ namespace SynoNo.Tests.Rules
     /// What the highlights list keeps when filtered, what a tap on each kind of tile does, and when an
     /// upload counts as running.
     /// </summary>
-    public class HighlightsRulesTests : IDisposable
+    public class HighlightsRulesTests
     {
-        public void Dispose() => PhoneParts.CloseLastApp();
-
         [Fact]
         public async Task Filter_MatchesNameTagsOrganisationOrTeam_BlankRestoresAll_TapsFollowTheMode()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
-                PhoneParts.CloseLastApp();
                 PhoneParts.Put("HighlightVideo/kick.mp4");
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
                 Phone.Store(
