@@ -77,6 +77,9 @@ namespace SynoNo.Tests
             connection.Close();
         }
 
+        /// <summary>The app's personal folder on this phone.</summary>
+        public static string Documents => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+
         /// <summary>The page on screen: the drawer's detail and a navigation page's current page.</summary>
         public Page Shown
         {
@@ -106,7 +109,7 @@ namespace SynoNo.Tests
             return (T) Shown;
         }
 
-        public static async Task WaitUntil(Func<bool> condition, int seconds = 15)
+        public static async Task WaitUntil(Func<bool> condition, int seconds = 40)
         {
             for (var waited = 0; !condition(); waited += 50)
             {

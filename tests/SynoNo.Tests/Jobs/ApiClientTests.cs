@@ -145,7 +145,7 @@ namespace SynoNo.Tests.Jobs
         public async Task UploadAllHighlights_UploadsOnlyKeptOnesWithAnOrganisation_NotYetUploadedOrUnderway()
         {
             await using var phone = await Phone.StartAsync();
-            var documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "HighlightVideo");
+            var documents = Path.Combine(Phone.Documents, "HighlightVideo");
             Directory.CreateDirectory(documents);
             File.WriteAllText(Path.Combine(documents, "a.mp4"), "video");
             File.WriteAllText(Path.Combine(documents, "a.jpg"), "thumb");

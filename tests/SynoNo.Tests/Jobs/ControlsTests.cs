@@ -40,7 +40,7 @@ namespace SynoNo.Tests.Jobs
             await Phone.WaitUntil(() => list.TemplatedItems.Count == 5);
             var kept = (Layout<View>) ((Grid) ((ViewCell) list.TemplatedItems[0]).View).Children[0];
             Assert.Equal(new[] { true, false, false }, kept.Children.Select(c => c.IsVisible));
-            Assert.Equal(PhoneParts.Documents + "/HighlightVideo/kept.jpg", ((FileImageSource) Phone.Find<BetterImage>(kept).First().Source).File);
+            Assert.Equal(Phone.Documents + "/HighlightVideo/kept.jpg", ((FileImageSource) Phone.Find<BetterImage>(kept).First().Source).File);
             // List cells and headers get their renderers as a phone draws them (the stand-in draws only page elements).
             var box = Phone.Find<BetterBoxView>(((Grid) ((ViewCell) list.TemplatedItems[4]).View).Children[1]).Single();
             Assert.IsType<GradientDrawable>(FormsPlatform.CreateRendererWithContext(box, Forms.Context).View.Background);
@@ -53,7 +53,7 @@ namespace SynoNo.Tests.Jobs
 
             var saved = false;
             ServiceLocator.Current.GetInstance<IHighlightManager>().SaveToGallery(1, ok => saved = ok);
-            Assert.True(saved && File.Exists(PhoneParts.Documents + "/sdcard/DCIM/SynoNo/kept.mp4"));
+            Assert.True(saved && File.Exists(Phone.Documents + "/sdcard/DCIM/SynoNo/kept.mp4"));
         }
     }
 }

@@ -71,7 +71,7 @@ namespace SynoNo.Tests.Jobs
             await Phone.WaitUntil(() => manager.GetHighlight(1).CloudId != null && manager.GetHighlight(1).WasSavedToGallery);
             var row = manager.GetHighlight(1);
             Assert.Equal((HighlightType.Kept, 101, "U16 A", "Try"), (row.Mode, row.OrganisationId, row.TeamName, row.TagsCsv));
-            Assert.True(File.Exists(Path.Combine(Personal, "sdcard", "DCIM", "SynoNo", "h1.mp4")));
+            Assert.True(File.Exists(Path.Combine(Phone.Documents, "sdcard", "DCIM", "SynoNo", "h1.mp4")));
             var uploaded = (await History(phone)).Single();
             Assert.Equal(("Highlight 1", 101, 1002), (uploaded.GetProperty("Name").GetString(),
                 uploaded.GetProperty("OrganisationId").GetInt32(), uploaded.GetProperty("TeamId").GetInt32()));
@@ -82,14 +82,12 @@ namespace SynoNo.Tests.Jobs
         /// highlights lists clean up orphaned videos a second after appearing (in the folder of
         /// whichever HOME is set by then) and their pages still listen to the display's rotation.
         /// </summary>
-        internal static string Personal => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-
         /// <summary>A highlight row with a small video and thumbnail file, as a used phone holds them.</summary>
         internal static Highlight Clip(int id, string name, HighlightType mode, int? organisationId = null, string organisation = null)
         {
-            Directory.CreateDirectory(Path.Combine(Personal, "HighlightVideo"));
-            File.WriteAllBytes(Path.Combine(Personal, "HighlightVideo", $"h{id}.mp4"), new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
-            File.WriteAllBytes(Path.Combine(Personal, "HighlightVideo", $"h{id}.jpg"), new byte[] { 255, 216, 255, 224 });
+            Directory.CreateDirectory(Path.Combine(Phone.Documents, "HighlightVideo"));
+            File.WriteAllBytes(Path.Combine(Phone.Documents, "HighlightVideo", $"h{id}.mp4"), new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
+            File.WriteAllBytes(Path.Combine(Phone.Documents, "HighlightVideo", $"h{id}.jpg"), new byte[] { 255, 216, 255, 224 });
             return new Highlight
             {
                 Id = id, Name = name, Mode = mode, OrganisationId = organisationId, Organisation = organisation,

@@ -43,7 +43,7 @@ namespace SynoNo.Tests.Jobs
             var scene = (ViewGroup) FormsPlatform.GetRenderer(await phone.WaitForPage<SynoNoera>()).View;
             var thumb = scene.FindViewById(Resource.Id.videothumb);
             thumb.Alpha = 0; // as the layout starts it (android:alpha="0"), which the stand-in inflater leaves out
-            await Phone.WaitUntil(() => System.IO.Directory.Exists(PhoneParts.Documents + "/TempVideo")); // recording
+            await Phone.WaitUntil(() => System.IO.Directory.Exists(Phone.Documents + "/TempVideo")); // recording
             await Task.Delay(1100);
             scene.FindViewById(Resource.Id.recordBtn).PerformClick();
             await Phone.WaitUntil(() => thumb.Alpha == 1);

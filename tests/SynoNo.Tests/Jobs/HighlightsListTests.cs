@@ -37,9 +37,9 @@ namespace SynoNo.Tests.Jobs
 
             await Phone.WaitUntil(() => phone.Dialogs.Any(d => d.StartsWith("Important:")));
             await Phone.WaitUntil(() => ServiceLocator.Current.GetInstance<ISettingsStore>().NeverWarnRotationLock);
-            await Phone.WaitUntil(() => !File.Exists(PhoneParts.Documents + "/HighlightVideo/orphan.mp4"));
-            Assert.False(File.Exists(PhoneParts.Documents + "/TempVideo/old.mp4"));
-            Assert.True(File.Exists(PhoneParts.Documents + "/HighlightVideo/kept.mp4"));
+            await Phone.WaitUntil(() => !File.Exists(Phone.Documents + "/HighlightVideo/orphan.mp4"));
+            Assert.False(File.Exists(Phone.Documents + "/TempVideo/old.mp4"));
+            Assert.True(File.Exists(Phone.Documents + "/HighlightVideo/kept.mp4"));
             await Phone.WaitUntil(() => ServiceLocator.Current.GetInstance<ITagStore>().All().Any());
             Assert.Equal(new[] { "Highlight 2", "Try at the posts", null }, vm.Highlights.Take(3).Select(h => h.Name));
             Assert.Equal(10, vm.Highlights.Count);
@@ -73,11 +73,9 @@ namespace SynoNo.Tests.Jobs
     /// </summary>
     internal static class PhoneParts
     {
-        public static string Documents => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-
         public static void Put(params string[] appRelativePaths)
         {
-            foreach (var path in appRelativePaths.Select(p => Path.Combine(Documents, p)))
+            foreach (var path in appRelativePaths.Select(p => Path.Combine(Phone.Documents, p)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllText(path, "v");

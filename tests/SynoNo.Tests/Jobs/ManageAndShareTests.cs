@@ -44,7 +44,7 @@ namespace SynoNo.Tests.Jobs
             Assert.Equal(new[] { 1 }, vm.Highlights.Select(h => h.Id));
             vm.ShareCommand.Execute(null);
             await Phone.WaitUntil(() => Share.LastRequest is ShareFileRequest);
-            Assert.Equal(Path.Combine(Personal, "HighlightVideo", "h2.mp4"), ((ShareFileRequest) Share.LastRequest).File.FullPath);
+            Assert.Equal(Path.Combine(Phone.Documents, "HighlightVideo", "h2.mp4"), ((ShareFileRequest) Share.LastRequest).File.FullPath);
             Assert.Single(await History(phone));
         }
     }

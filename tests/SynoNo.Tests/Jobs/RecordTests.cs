@@ -34,7 +34,7 @@ namespace SynoNo.Tests.Jobs
             display.Rotation = SurfaceOrientation.Rotation90;
             DeviceDisplay.SetOrientation(DisplayOrientation.Landscape);
             var camera = await phone.WaitForPage<SynoNoera>();
-            await Phone.WaitUntil(() => Directory.Exists(PhoneParts.Documents + "/TempVideo")); // recording
+            await Phone.WaitUntil(() => Directory.Exists(Phone.Documents + "/TempVideo")); // recording
             await Task.Delay(1100);
             ((ViewGroup) FormsPlatform.GetRenderer(camera).View).FindViewById(Resource.Id.recordBtn).PerformClick();
 
@@ -44,8 +44,8 @@ namespace SynoNo.Tests.Jobs
             Assert.Equal(("Highlight 2", HighlightType.UserActionRequired), (made.Name, made.Mode));
             Assert.Equal((102, "Northside Netball", 7, "Under 12s"), (made.OrganisationId, made.Organisation, made.TeamId, made.TeamName));
             Assert.Equal("Try", ServiceLocator.Current.GetInstance<IHighlightTagStore>().Query(t => t.HighlightId == 2).Single().TagName);
-            Assert.True(File.Exists(Path.Combine(PhoneParts.Documents, made.AppRelativeVideoPath)));
-            Assert.True(File.Exists(Path.Combine(PhoneParts.Documents, made.AppRelativeThumbImagePath)));
+            Assert.True(File.Exists(Path.Combine(Phone.Documents, made.AppRelativeVideoPath)));
+            Assert.True(File.Exists(Path.Combine(Phone.Documents, made.AppRelativeThumbImagePath)));
 
             display.Rotation = SurfaceOrientation.Rotation0;
             DeviceDisplay.SetOrientation(DisplayOrientation.Portrait);

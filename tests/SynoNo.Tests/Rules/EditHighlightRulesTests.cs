@@ -135,7 +135,7 @@ namespace SynoNo.Tests.Rules
             Phone.Tap(await Open<EditHighlight>(phone, 2), "Save");
             await Phone.WaitUntil(() => manager.GetHighlight(2).WasSavedToGallery);
             await phone.WaitForPage<OrganisationHighlights>();
-            var gallery = Path.Combine(Personal, "sdcard", "DCIM", "SynoNo");
+            var gallery = Path.Combine(Phone.Documents, "sdcard", "DCIM", "SynoNo");
             Assert.Equal(new[] { "h2.mp4" }, Directory.GetFiles(gallery).Select(Path.GetFileName));
             Assert.All(new[] { manager.GetHighlight(1), manager.GetHighlight(2) },
                 h => Assert.True(h.Mode == HighlightType.Kept && h.UploadStartedOnUtc == null && h.CloudId == null));
@@ -171,7 +171,7 @@ namespace SynoNo.Tests.Rules
             await phone.WaitForPage<OrganisationHighlights>();
             Assert.Equal(2, phone.Dialogs.Count(d => d.StartsWith("Delete Highlight?")));
             Assert.Null(ServiceLocator.Current.GetInstance<IHighlightManager>().GetHighlight(1));
-            Assert.Empty(Directory.GetFiles(Path.Combine(Personal, "HighlightVideo")));
+            Assert.Empty(Directory.GetFiles(Path.Combine(Phone.Documents, "HighlightVideo")));
             Assert.Empty(await History(phone));
         }
 
@@ -182,7 +182,7 @@ namespace SynoNo.Tests.Rules
             {
                 Phone.Store(_organisations);
                 Phone.Store(Clip(1, "Here", HighlightType.UserActionRequired), Clip(2, "Lost", HighlightType.UserActionRequired));
-                File.Delete(Path.Combine(Personal, "HighlightVideo", "h2.mp4"));
+                File.Delete(Path.Combine(Phone.Documents, "HighlightVideo", "h2.mp4"));
             });
             await Open<Page>(phone, 2);
             await Phone.WaitUntil(() => phone.Dialogs.Contains("File missing: Unable to play file as it is missing."));
@@ -191,7 +191,7 @@ namespace SynoNo.Tests.Rules
             await Open<EditHighlight>(phone, 1);
             DeviceDisplay.SetOrientation(DisplayOrientation.Landscape);
             var player = await phone.WaitForPage<FullScreenPlayer>();
-            Assert.Equal("file://" + Path.Combine(Personal, "HighlightVideo", "h1.mp4"), ((ViewModels.Video.FullScreenPlayerViewModel) player.BindingContext).VideoPath);
+            Assert.Equal("file://" + Path.Combine(Phone.Documents, "HighlightVideo", "h1.mp4"), ((ViewModels.Video.FullScreenPlayerViewModel) player.BindingContext).VideoPath);
             DeviceDisplay.SetOrientation(DisplayOrientation.Portrait);
             await phone.WaitForPage<EditHighlight>();
         }

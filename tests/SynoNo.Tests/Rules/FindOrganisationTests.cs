@@ -84,7 +84,7 @@ namespace SynoNo.Tests.Rules
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: p =>
             {
-                File.WriteAllBytes(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "clip.mp4"), new byte[16]);
+                File.WriteAllBytes(Path.Combine(Phone.Documents, "clip.mp4"), new byte[16]);
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
                 Phone.Store(new Highlight { Name = "Highlight 1", Mode = HighlightType.UserActionRequired, AppRelativeVideoPath = "clip.mp4" });
                 p.Answer = d => d is ActionSheetArguments ? "Add club or school" : (object) true;

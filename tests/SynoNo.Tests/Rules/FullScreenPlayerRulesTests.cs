@@ -30,7 +30,7 @@ namespace SynoNo.Tests.Rules
             });
             var highlights = await phone.WaitForPage<OrganisationHighlights>();
             var navigation = ServiceLocator.Current.GetInstance<INavigationService>();
-            var video = PhoneParts.Documents + "/HighlightVideo/kept.mp4";
+            var video = Phone.Documents + "/HighlightVideo/kept.mp4";
 
             await navigation.PushAsync(new FullScreenPlayer(video, 1, VideoPlayerCloseAction.OpenEditHighlight));
             var player = await phone.WaitForPage<FullScreenPlayer>();

@@ -18,8 +18,6 @@ namespace SynoNo.Tests.Rules
     /// </summary>
     public class HighlightManagerTests
     {
-        private static string Documents => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-
         private static T Get<T>() => ServiceLocator.Current.GetInstance<T>();
 
         [Fact]
@@ -27,12 +25,12 @@ namespace SynoNo.Tests.Rules
         {
             await using var phone = await Phone.StartAsync();
             var manager = Get<IHighlightManager>();
-            var clip = Path.Combine(Documents, "clip.mp4");
+            var clip = Path.Combine(Phone.Documents, "clip.mp4");
             File.WriteAllText(clip, "standin-video duration=20000 rotation=90\n");
             // A file where the highlight folder belongs makes the trim throw.
-            File.WriteAllText(Path.Combine(Documents, "HighlightVideo"), "");
+            File.WriteAllText(Path.Combine(Phone.Documents, "HighlightVideo"), "");
             manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = clip, RequestedHighlightLength = 15 });
-            manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = Path.Combine(Documents, "gone.mp4"), RequestedHighlightLength = 15 });
+            manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = Path.Combine(Phone.Documents, "gone.mp4"), RequestedHighlightLength = 15 });
             var first = manager.GetHighlights().Last();
 
             await manager.ProcessVideoQueueAsync();
@@ -41,7 +39,7 @@ namespace SynoNo.Tests.Rules
             Assert.Equal(new[] { first.Id }, manager.GetHighlights().Select(x => x.Id));
             Assert.True(manager.GetHighlight(first.Id).IsProcessing);
 
-            File.Delete(Path.Combine(Documents, "HighlightVideo"));
+            File.Delete(Path.Combine(Phone.Documents, "HighlightVideo"));
             var done = await manager.ProcessVideoQueueAsync();
 
             Assert.Equal(first.Id, Assert.Single(done.Highlights).Id);
@@ -54,9 +52,9 @@ namespace SynoNo.Tests.Rules
         public async Task Delete_ReturnsFalseAndKeepsEverything_WhenTheServerDeleteFails()
         {
             await using var phone = await Phone.StartAsync();
-            Directory.CreateDirectory(Path.Combine(Documents, "HighlightVideo"));
-            var video = Path.Combine(Documents, "HighlightVideo", "v.mp4");
-            var thumb = Path.Combine(Documents, "HighlightVideo", "v.jpg");
+            Directory.CreateDirectory(Path.Combine(Phone.Documents, "HighlightVideo"));
+            var video = Path.Combine(Phone.Documents, "HighlightVideo", "v.mp4");
+            var thumb = Path.Combine(Phone.Documents, "HighlightVideo", "v.jpg");
             File.WriteAllText(video, "video");
             File.WriteAllText(thumb, "thumb");
             var highlight = new Highlight { Name = "Clip", Mode = HighlightType.Kept, CloudId = 999, AppRelativeVideoPath = "HighlightVideo/v.mp4", AppRelativeThumbImagePath = "HighlightVideo/v.jpg" };

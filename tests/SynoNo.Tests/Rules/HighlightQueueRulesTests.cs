@@ -21,7 +21,7 @@ namespace SynoNo.Tests.Rules
         /// <summary>A recording of the given length, as the stand-in camera leaves it.</summary>
         private static string Clip(string name, int ms)
         {
-            var path = Path.Combine(Directory.CreateDirectory(PhoneParts.Documents + "/TempVideo").FullName, name);
+            var path = Path.Combine(Directory.CreateDirectory(Phone.Documents + "/TempVideo").FullName, name);
             File.WriteAllText(path, "standin-video duration=" + ms + " rotation=0\n");
             return path;
         }
@@ -29,7 +29,7 @@ namespace SynoNo.Tests.Rules
         private static string Length(Highlight highlight)
         {
             var retriever = new MediaMetadataRetriever();
-            retriever.SetDataSource(Path.Combine(PhoneParts.Documents, highlight.AppRelativeVideoPath));
+            retriever.SetDataSource(Path.Combine(Phone.Documents, highlight.AppRelativeVideoPath));
             return retriever.ExtractMetadata(MetadataKey.Duration);
         }
 
@@ -49,7 +49,7 @@ namespace SynoNo.Tests.Rules
 
             var made = (await manager.ProcessVideoQueueAsync()).Highlights.Single();
             Assert.Equal(("15000", false), (Length(made), manager.GetHighlight(1).IsProcessing));
-            Assert.True(File.Exists(Path.Combine(PhoneParts.Documents, made.AppRelativeThumbImagePath)));
+            Assert.True(File.Exists(Path.Combine(Phone.Documents, made.AppRelativeThumbImagePath)));
             Assert.False(File.Exists(longClip));
             Assert.Empty(manager.GetQueue());
 
@@ -73,7 +73,7 @@ namespace SynoNo.Tests.Rules
             var manager = ServiceLocator.Current.GetInstance<IHighlightManager>();
 
             manager.CleanUp();
-            var kept = Directory.GetFiles(PhoneParts.Documents + "/HighlightVideo").Select(Path.GetFileName).OrderBy(n => n);
+            var kept = Directory.GetFiles(Phone.Documents + "/HighlightVideo").Select(Path.GetFileName).OrderBy(n => n);
             Assert.Equal(new[] { "named.jpg", "named.mp4" }, kept);
             Assert.True(File.Exists(temp));
 

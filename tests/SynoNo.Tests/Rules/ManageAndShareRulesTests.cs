@@ -65,7 +65,7 @@ namespace SynoNo.Tests.Rules
                 Phone.Store(Clip(1, "Kept", HighlightType.Kept, 101, "Riverside Rugby Club"));
             });
             var vm = (ManageAndShareViewModel) (await Open<ManageAndShare>(phone, 1)).BindingContext;
-            var video = "file://" + Path.Combine(Personal, "HighlightVideo", "h1.mp4");
+            var video = "file://" + Path.Combine(Phone.Documents, "HighlightVideo", "h1.mp4");
 
             vm.PlayVideoCommand.Execute(null);
             var player = (FullScreenPlayerViewModel) (await phone.WaitForPage<FullScreenPlayer>()).BindingContext;
