@@ -8,6 +8,7 @@ using ClubPortalServer;
 using Microsoft.AspNetCore.Builder;
 using SynoNo.Core;
 using SynoNo.Droid;
+using SynoNo.Pages.Organisation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -26,6 +27,8 @@ namespace SynoNo.Tests
     public sealed class Phone : IAsyncDisposable
     {
         private readonly WebApplication _server;
+        private readonly HashSet<Page> _appeared = new HashSet<Page>();
+        private bool _highlightsShown;
 
         private Phone(WebApplication server)
         {
@@ -62,6 +65,14 @@ namespace SynoNo.Tests
             beforeLaunch?.Invoke(phone);
 
             StandInActivityManager.Launch(new SplashActivity());
+            Application.Current.PageAppearing += (sender, page) =>
+            {
+                lock (phone._appeared) phone._appeared.Add(page);
+                phone._highlightsShown |= page is OrganisationHighlights;
+            };
+            Application.Current.PageDisappearing += (sender, page) => { lock (phone._appeared) phone._appeared.Remove(page); };
+            lock (phone._appeared) phone._appeared.Add(phone.Shown); // appeared as the app started
+            phone._highlightsShown |= phone.Shown is OrganisationHighlights;
             return phone;
         }
 
@@ -103,10 +114,16 @@ namespace SynoNo.Tests
             }
         }
 
+        /// <summary>Waits until a T is on screen and has appeared (its OnAppearing has run), as a user sees it.</summary>
         public async Task<T> WaitForPage<T>() where T : Page
         {
-            await WaitUntil(() => Shown is T);
+            await WaitUntil(() => Shown is T page && HasAppeared(page));
             return (T) Shown;
+        }
+
+        private bool HasAppeared(Page page)
+        {
+            lock (_appeared) return _appeared.Contains(page);
         }
 
         public static async Task WaitUntil(Func<bool> condition, int seconds = 40)
@@ -161,7 +178,12 @@ namespace SynoNo.Tests
         public async ValueTask DisposeAsync()
         {
             // The app stays in this process: its pages leave the screen, so they stop listening to
-            // the display, and the highlights list's delayed clean-up runs before the next phone.
+            // the display, and the highlights list's delayed clean-up runs before the next phone. Its
+            // start-up prompts end with the rotation warning, which must not reach the next phone.
+            if (_highlightsShown)
+            {
+                await WaitUntil(() => App.RotationWarningShown);
+            }
             Application.Current.MainPage = new ContentPage();
             await Task.Delay(2500);
             Directory.Delete(Environment.GetEnvironmentVariable("HOME"), true);

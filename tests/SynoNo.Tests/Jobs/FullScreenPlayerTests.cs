@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Views;
@@ -36,14 +37,15 @@ namespace SynoNo.Tests.Jobs
                 _player.Stop(); // a fresh phone's player: stopped, at the start, of a clip 10 s long
                 _player.Duration = TimeSpan.FromSeconds(10);
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
+                PhoneParts.Put("TempVideo/old.mp4");
             });
             await phone.WaitForPage<OrganisationHighlights>();
-            await Phone.WaitUntil(() => phone.Dialogs.Any(d => d.StartsWith("Important:"))); // after its first queue run
+            await Phone.WaitUntil(() => !File.Exists(Phone.Documents + "/TempVideo/old.mp4")); // after its first queue run
             DeviceDisplay.SetOrientation(DisplayOrientation.Landscape);
             var scene = (ViewGroup) FormsPlatform.GetRenderer(await phone.WaitForPage<SynoNoera>()).View;
             var thumb = scene.FindViewById(Resource.Id.videothumb);
             thumb.Alpha = 0; // as the layout starts it (android:alpha="0"), which the stand-in inflater leaves out
-            await Phone.WaitUntil(() => System.IO.Directory.Exists(Phone.Documents + "/TempVideo")); // recording
+            await Phone.WaitUntil(() => Directory.GetFiles(Phone.Documents + "/TempVideo").Any()); // recording
             await Task.Delay(1100);
             scene.FindViewById(Resource.Id.recordBtn).PerformClick();
             await Phone.WaitUntil(() => thumb.Alpha == 1);
@@ -52,7 +54,7 @@ namespace SynoNo.Tests.Jobs
             var page = await phone.WaitForPage<FullScreenPlayer>();
             var vm = (FullScreenPlayerViewModel) page.BindingContext;
             await Phone.WaitUntil(() => vm.PlayerStatus == MediaPlayerStatus.Paused);
-            Assert.Equal(2, page.Navigation.NavigationStack.Count);
+            await Phone.WaitUntil(() => page.Navigation.NavigationStack.Count == 2); // the camera left below it
             var video = (IButtonController) Phone.Find<FlexButton>(page).First(b => b.Text == null);
             video.SendClicked();
             Assert.Equal(MediaPlayerStatus.Playing, vm.PlayerStatus);

@@ -26,15 +26,16 @@ namespace SynoNo.Tests.Jobs
                 Phone.Store(new Organisation { Id = 101, Name = "Harbour City Rugby Club" });
                 Phone.Store(new Highlight { Name = "Lineout", Mode = HighlightType.Kept, OrganisationId = 102, Organisation = "Northside Netball", TeamId = 7, TeamName = "Under 12s" });
                 Phone.Store(new HighlightTag { HighlightId = 1, TagId = 3, TagName = "Try" });
+                PhoneParts.Put("TempVideo/old.mp4");
             });
             var highlights = await phone.WaitForPage<OrganisationHighlights>();
-            await Phone.WaitUntil(() => phone.Dialogs.Any(d => d.StartsWith("Important:"))); // after its first queue run
+            await Phone.WaitUntil(() => !File.Exists(Phone.Documents + "/TempVideo/old.mp4")); // after its first queue run
             var display = ((Android.App.Activity) Xamarin.Forms.Forms.Context).WindowManager.DefaultDisplay;
 
             display.Rotation = SurfaceOrientation.Rotation90;
             DeviceDisplay.SetOrientation(DisplayOrientation.Landscape);
             var camera = await phone.WaitForPage<SynoNoera>();
-            await Phone.WaitUntil(() => Directory.Exists(Phone.Documents + "/TempVideo")); // recording
+            await Phone.WaitUntil(() => Directory.GetFiles(Phone.Documents + "/TempVideo").Any()); // recording
             await Task.Delay(1100);
             ((ViewGroup) FormsPlatform.GetRenderer(camera).View).FindViewById(Resource.Id.recordBtn).PerformClick();
 
