@@ -464,7 +464,10 @@ namespace Android.Graphics.Drawables
     /// <summary>Nothing is drawn in the stand-in; fill, stroke and corners are taken and not shown.</summary>
     public class GradientDrawable : Drawable
     {
-        public void SetColor(Color color) { }
+        /// <summary>Stand-in only: the fill colour SetColor gave, as a phone would draw it.</summary>
+        public Color FillColor { get; private set; }
+
+        public void SetColor(Color color) => FillColor = color;
         public void SetStroke(int width, Color color) { }
         public void SetCornerRadius(float radius) { }
     }

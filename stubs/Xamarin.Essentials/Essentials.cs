@@ -1,4 +1,4 @@
-// Stand-in for the device half of Xamarin.Essentials 1.8.1: an Android phone (virtual device, portrait,
+// Stand-in for the device half of Xamarin.Essentials 1.8.1: an Android phone (a physical device, portrait,
 // online on WiFi, version 1.0.0). Members keep the package's shapes, since the shared code is compiled
 // against the package. Preferences are kept in memory; Browser and Share record the last request.
 // Stand-in-only members, for whoever plays the device's user (the launcher, a test):
@@ -54,7 +54,7 @@ namespace Xamarin.Essentials
     {
         public static DevicePlatform Platform => DevicePlatform.Android;
 
-        public static DeviceType DeviceType => DeviceType.Virtual;
+        public static DeviceType DeviceType => DeviceType.Physical;
 
         public static Version Version { get; } = new Version(13, 0);
     }

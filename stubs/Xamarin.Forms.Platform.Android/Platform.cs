@@ -1,10 +1,12 @@
 // Stand-in for Xamarin.Forms.Platform.Android's page host and FormsAppCompatActivity. It "shows" pages
 // as the real platform does: when MainPage, a navigation page's current page or a flyout's pages change,
 // the pages that leave get Disappearing and their renderer is detached; the pages that arrive get their
-// registered renderer (and one for each of their elements that has one), attached, then Appearing.
+// registered renderer (and one for each of their elements that has one, lists' headers and cells
+// included), attached, then Appearing.
 // Page dialogs are answered by DialogHandler (whoever plays the user).
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -192,6 +194,24 @@ namespace Xamarin.Forms.Platform.Android
             var renderer = GetRenderer(visual) ?? CreateRendererWithContext(visual, _context);
             visual.IsPlatformEnabled = true;
             if (renderer != null) ((AViewGroup) pageRenderer.View).AddView(renderer.View);
+            if (element is ListView list) RenderList(pageRenderer, list);
+        }
+
+        /// <summary>
+        /// A list draws its header and its cells' views itself, which are not among the page's elements:
+        /// they get their renderers as the list shows them, and again when its header or items change.
+        /// </summary>
+        private void RenderList(IVisualElementRenderer pageRenderer, ListView list)
+        {
+            void RenderContent()
+            {
+                var cells = ((ITemplatedItemsView<Cell>) list).TemplatedItems.OfType<ViewCell>().Select(c => c.View);
+                foreach (var view in new[] { list.HeaderElement as View }.Concat(cells).Where(v => v != null).ToList())
+                    foreach (var element in new Element[] { view }.Concat(view.Descendants())) RenderElement(pageRenderer, element);
+            }
+            list.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(ListView.HeaderElement)) RenderContent(); };
+            ((INotifyCollectionChanged) ((ITemplatedItemsView<Cell>) list).TemplatedItems).CollectionChanged += (sender, e) => RenderContent();
+            RenderContent();
         }
     }
 }

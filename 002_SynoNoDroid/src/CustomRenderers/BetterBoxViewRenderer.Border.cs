@@ -8,7 +8,7 @@ namespace SynoNo.Droid.CustomRenderers
     {
         /// <summary>
         /// Borders the box the way BetterEntryRenderer borders an entry: a stroke of BorderWidth in
-        /// BorderColour with BorderRadius corners, filled with the box's colour.
+        /// BorderColour with BorderRadius corners, filled with the box's background colour.
         /// </summary>
         private void ApplyControlSettings()
         {
@@ -19,7 +19,7 @@ namespace SynoNo.Droid.CustomRenderers
             }
 
             var gradientDrawable = new GradientDrawable();
-            gradientDrawable.SetColor(view.Color.ToAndroid());
+            gradientDrawable.SetColor(view.BackgroundColor.ToAndroid());
             gradientDrawable.SetStroke(view.BorderWidth, view.BorderColour.ToAndroid());
             gradientDrawable.SetCornerRadius(view.BorderRadius);
             SetBackground(gradientDrawable);

@@ -40,9 +40,8 @@ namespace SynoNo.Api.Endpoints
 				{"auth_type", "highlight"}
 			};
 
-			// With no internet access the wrapper returns null here, and the next line then throws
-			// a NullReferenceException.
 			var response = await _http.Post<TokenResponse>("api/token", values.ToHttpCompatibleKeyValues());
+			if (response == null) return null;
 
 			// Expiry is measured from the client clock at receipt; for example ExpiresIn 3600
 			// gives now plus one hour.
@@ -75,6 +74,7 @@ namespace SynoNo.Api.Endpoints
 
 			// Sent as form fields, since jsonPost is false.
 			var response = await _http.Post<TokenResponse>("api/token", values.ToHttpCompatibleKeyValues(), false);
+			if (response == null) return null;
 
 			var token = new HttpToken
 			{
@@ -104,6 +104,7 @@ namespace SynoNo.Api.Endpoints
 			values.Add(new KeyValuePair<string, string>("auth_type", "highlight"));
 
 			var response = await _http.Post<TokenResponse>("api/token", values, false);
+			if (response == null) return null;
 
 			var token = new HttpToken
 			{
@@ -126,6 +127,7 @@ namespace SynoNo.Api.Endpoints
 			values.Add(new KeyValuePair<string, string>("auth_type", "highlight"));
 
 			var response = await _http.Post<TokenResponse>("api/token", values, false);
+			if (response == null) return null;
 
 			var token = new HttpToken
 			{
@@ -141,21 +143,14 @@ namespace SynoNo.Api.Endpoints
 			_http.SetToken(token);
 		}
 
-		/// <summary>
-		/// The username is appended without escaping, so characters such as &amp; or # change the
-		/// query.
-		/// </summary>
 		public async Task<string> ForgotSportyPasswordAsync(string username)
 		{
-			return await _http.Get<string>("api/v1/user/forgotpassword?username=" + username);
+			return await _http.Get<string>("api/v1/user/forgotpassword?username=" + Uri.EscapeDataString(username));
 		}
 
-		/// <summary>
-		/// The email is appended without escaping, so a '+' reaches the server as a space.
-		/// </summary>
 		public async Task<string> ForgotPasswordAsync(string email)
 		{
-			return await _http.Get<string>("api/v1/highlightuser/forgotpassword?email=" + email);
+			return await _http.Get<string>("api/v1/highlightuser/forgotpassword?email=" + Uri.EscapeDataString(email));
 		}
 
 		/// <summary>

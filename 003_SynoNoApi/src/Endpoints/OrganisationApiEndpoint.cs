@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using SynoNo.Api.Client;
 using SynoNo.Api.Response;
@@ -21,8 +22,7 @@ namespace SynoNo.Api.Endpoints
 		public async Task<FindNameResponse[]> FindByName(string name, int maxItems = 10)
 		{
 			name = name.Trim().IosFixSingleQuote();
-			// The name is not escaped, so '/' or '?' changes the route.
-			return await _http.Get<FindNameResponse[]>($"api/v1/mobile/organisation/findname/{name}?maxitems={maxItems}&SearchType=SynoNo");
+			return await _http.Get<FindNameResponse[]>($"api/v1/mobile/organisation/findname/{Uri.EscapeDataString(name)}?maxitems={maxItems}&SearchType=SynoNo");
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using SynoNo.Api.Client;
 using SynoNo.Api.Response;
@@ -19,7 +20,7 @@ namespace SynoNo.Api.Endpoints
 		public async Task<TagsResponse[]> Find(string tag, int maxItems = 10)
 		{
 			tag = tag.Trim();
-			return await _http.Get<TagsResponse[]>($"api/v1/synono/tags/find/{tag}?maxitems={maxItems}");
+			return await _http.Get<TagsResponse[]>($"api/v1/synono/tags/find/{Uri.EscapeDataString(tag)}?maxitems={maxItems}");
 		}
 
 		public async Task<TagsResponse[]> All()

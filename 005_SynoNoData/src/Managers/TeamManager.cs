@@ -23,12 +23,9 @@ namespace SynoNo.Data.Managers
             _teamStore = teamStore;
         }
 
-        /// <summary>
-        /// orgId is not used, so sports from every stored organisation are returned.
-        /// </summary>
         public string[] AllSports(int orgId)
         {
-            return _teamStore.All().GroupBy(x => x.Sport).Select(x => x.Key).ToArray();
+            return _teamStore.Query(x => x.OrganisationId == orgId).GroupBy(x => x.Sport).Select(x => x.Key).ToArray();
         }
 
         public Team[] AllTeamsForSport(int orgId, string sport)

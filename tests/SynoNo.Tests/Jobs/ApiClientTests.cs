@@ -31,17 +31,18 @@ namespace SynoNo.Tests.Jobs
         });
 
         [Fact]
-        public async Task RegisteredUser_SignsIn_AndReadsTheProfile()
+        public async Task RegisteredUser_SignsIn_ReadsTheProfile_AndAsksForAPin()
         {
             await using var phone = await Phone.StartAsync();
 
-            Assert.True(await Register("ana@example.org"));
-            var token = await Api.Auth.LoginAsync("ana@example.org", Password, AuthProvider.None);
+            Assert.True(await Register("ana+club@example.org"));
+            var token = await Api.Auth.LoginAsync("ana+club@example.org", Password, AuthProvider.None);
             var profile = await Api.Auth.GetUserProfileAsync();
 
             Assert.False(string.IsNullOrEmpty(token.RefreshToken));
             Assert.True(token.ExpiresAtUtc > DateTime.UtcNow.AddMinutes(50));
-            Assert.Equal("ana@example.org", profile.Email);
+            Assert.Equal("ana+club@example.org", profile.Email);
+            Assert.Equal("A reset pin has been sent to ana+club@example.org.", await Api.Auth.ForgotPasswordAsync("ana+club@example.org"));
             Assert.Equal("Ana Kahu", profile.FullName);
         }
 
@@ -136,6 +137,7 @@ namespace SynoNo.Tests.Jobs
             Assert.Null(await Api.Tags.All());
             Assert.Null(await Api.Highlights.History());
             Assert.False(await Register("dee@example.org"));
+            Assert.Null(await Api.Auth.LoginAsync("dee@example.org", Password, AuthProvider.None));
 
             Connectivity.SetNetworkAccess(NetworkAccess.Internet);
             await Assert.ThrowsAsync<ApiException>(() => Api.Auth.LoginAsync("dee@example.org", Password, AuthProvider.None));

@@ -14,8 +14,8 @@ using SynoNo.Pages.Organisation;
 using SynoNo.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
-using EntryRenderer = Xamarin.Forms.Platform.Android.EntryRenderer;
 using FormsPlatform = Xamarin.Forms.Platform.Android.Platform;
 
 namespace SynoNo.Tests.Jobs
@@ -41,11 +41,11 @@ namespace SynoNo.Tests.Jobs
             var kept = (Layout<View>) ((Grid) ((ViewCell) list.TemplatedItems[0]).View).Children[0];
             Assert.Equal(new[] { true, false, false }, kept.Children.Select(c => c.IsVisible));
             Assert.Equal(Phone.Documents + "/HighlightVideo/kept.jpg", ((FileImageSource) Phone.Find<BetterImage>(kept).First().Source).File);
-            // List cells and headers get their renderers as a phone draws them (the stand-in draws only page elements).
             var box = Phone.Find<BetterBoxView>(((Grid) ((ViewCell) list.TemplatedItems[4]).View).Children[1]).Single();
-            Assert.IsType<GradientDrawable>(FormsPlatform.CreateRendererWithContext(box, Forms.Context).View.Background);
+            Assert.Equal(((Color) Application.Current.Resources["ColourDarkGrey"]).ToAndroid(),
+                Assert.IsType<GradientDrawable>(FormsPlatform.GetRenderer(box).View.Background).FillColor);
             var entry = Phone.Find<BetterEntry>(((ListView) list).HeaderElement).Single();
-            Assert.IsType<GradientDrawable>(((EntryRenderer) FormsPlatform.CreateRendererWithContext(entry, Forms.Context)).Control.Background);
+            Assert.IsType<GradientDrawable>(((EntryRenderer) FormsPlatform.GetRenderer(entry)).Control.Background);
 
             var link = Phone.Find<Label>(new UpgradeView()).Single(l => l.FormattedText != null).FormattedText.Spans.Last();
             ((TapGestureRecognizer) link.GestureRecognizers.Single()).SendTapped(null);

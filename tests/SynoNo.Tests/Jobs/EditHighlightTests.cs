@@ -62,8 +62,14 @@ namespace SynoNo.Tests.Jobs
             Phone.Find<Entry>(tagBox).Single().Text = "tr";
             await Phone.WaitUntil(() => vm.TagSuggestions.Any());
             Phone.Find<ListView>(tagBox).Single().SelectedItem = vm.TagSuggestions.Single(t => t.Name == "Try");
+            Phone.Find<Entry>(tagBox).Single().Text = "tu";
+            await Phone.WaitUntil(() => vm.TagSuggestions.Any(t => t.Name == "Turnover"));
+            Phone.Find<ListView>(tagBox).Single().SelectedItem = vm.TagSuggestions.Single(t => t.Name == "Turnover");
             vm.CloseTaggingCommand.Execute(null);
-            Assert.Equal("Try", Assert.Single(Phone.Find<ListView>(edit).Single(l => l.ItemsSource == vm.Tags).ItemsSource.Cast<HighlightTag>()).TagName);
+            var tagList = (ITemplatedItemsView<Cell>) Phone.Find<ListView>(edit).Single(l => l.ItemsSource == vm.Tags);
+            var turnover = tagList.TemplatedItems.Single(c => ((HighlightTag) c.BindingContext).TagName == "Turnover");
+            ((IMenuItemController) turnover.ContextActions.Single(m => m.Text == "Remove")).Activate();
+            Assert.Equal("Try", ((HighlightTag) Assert.Single(tagList.TemplatedItems).BindingContext).TagName);
             Phone.Tap(edit, "Save");
 
             await phone.WaitForPage<OrganisationHighlights>();
@@ -71,17 +77,13 @@ namespace SynoNo.Tests.Jobs
             await Phone.WaitUntil(() => manager.GetHighlight(1).CloudId != null && manager.GetHighlight(1).WasSavedToGallery);
             var row = manager.GetHighlight(1);
             Assert.Equal((HighlightType.Kept, 101, "U16 A", "Try"), (row.Mode, row.OrganisationId, row.TeamName, row.TagsCsv));
+            Assert.Equal("Try", Assert.Single(manager.GetHighlightTags(1)).TagName);
             Assert.True(File.Exists(Path.Combine(Phone.Documents, "sdcard", "DCIM", "SynoNo", "h1.mp4")));
             var uploaded = (await History(phone)).Single();
             Assert.Equal(("Highlight 1", 101, 1002), (uploaded.GetProperty("Name").GetString(),
                 uploaded.GetProperty("OrganisationId").GetInt32(), uploaded.GetProperty("TeamId").GetInt32()));
         }
 
-        /// <summary>
-        /// Phone.StartAsync clear of the apps the last phones started, which keep running: their
-        /// highlights lists clean up orphaned videos a second after appearing (in the folder of
-        /// whichever HOME is set by then) and their pages still listen to the display's rotation.
-        /// </summary>
         /// <summary>A highlight row with a small video and thumbnail file, as a used phone holds them.</summary>
         internal static Highlight Clip(int id, string name, HighlightType mode, int? organisationId = null, string organisation = null)
         {

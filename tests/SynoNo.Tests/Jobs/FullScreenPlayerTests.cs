@@ -60,6 +60,10 @@ namespace SynoNo.Tests.Jobs
             Assert.Equal(MediaPlayerStatus.Playing, vm.PlayerStatus);
             video.SendClicked();
             Assert.Equal(MediaPlayerStatus.Paused, vm.PlayerStatus);
+            await Phone.WaitUntil(() => page.FindByName<Label>("PlayOrPause").Opacity <= 0.1); // the glyph fades on pause
+            video.SendClicked();
+            Assert.Equal(MediaPlayerStatus.Playing, vm.PlayerStatus);
+            video.SendClicked();
 
             var slider = Phone.Find<BetterSlider>(page).Single();
             var bar = ((ViewGroup) FormsPlatform.GetRenderer(slider).View).GetChildAt(0);

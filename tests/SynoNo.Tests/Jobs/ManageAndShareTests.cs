@@ -21,14 +21,16 @@ namespace SynoNo.Tests.Jobs
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
+                var tryTime = Clip(1, "Try time", HighlightType.Kept, 101, "Riverside Rugby Club");
+                tryTime.TagsCsv = "Try,Tackle";
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
-                Phone.Store(Clip(1, "Try time", HighlightType.Kept, 101, "Riverside Rugby Club"),
+                Phone.Store(tryTime,
                     Clip(2, "Backyard", HighlightType.Kept, 0, "Not sport related"),
                     Clip(3, "Unsaved", HighlightType.UserActionRequired));
             });
             var page = await Open<ManageAndShare>(phone, 1);
             var vm = (ManageAndShareViewModel) page.BindingContext;
-            Assert.Equal(("Try time", "Riverside Rugby Club"), (vm.Name, vm.Organisation));
+            Assert.Equal(("Try time", "Riverside Rugby Club", "Try,Tackle"), (vm.Name, vm.Organisation, vm.Tags));
             Assert.Equal(new[] { 2 }, vm.Highlights.Select(h => h.Id));
 
             vm.ShareCommand.Execute(null);

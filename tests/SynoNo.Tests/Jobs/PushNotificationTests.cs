@@ -8,14 +8,15 @@ namespace SynoNo.Tests.Jobs
     public class PushNotificationTests
     {
         [Fact]
-        public async Task TokenRefresh_SubscribesAll_AndANotificationShowsNoAlertOnAndroid()
+        public async Task FirstStart_RegistersAndSubscribesAll_AndANotificationShowsNoAlertOnAndroid()
         {
-            await using var phone = await Phone.StartAsync();
-            await phone.WaitForPage<Pages.Organisation.FindOrganisation>();
             var push = (FirebasePushNotificationImplementation) CrossFirebasePushNotification.Current;
-            Assert.Empty(push.SubscribedTopics);
+            string earlierToken = null;
+            await using var phone = await Phone.StartAsync(permissionsDone: false, beforeLaunch: _ => earlierToken = push.Token);
+            Phone.Tap(phone.Shown, "Ok, got it");
+            await phone.WaitForPage<Pages.Organisation.FindOrganisation>();
 
-            await push.RegisterForPushNotifications();
+            Assert.NotEqual(earlierToken, push.Token); // the permissions step registered the phone
             Assert.Equal(new[] { "All" }, push.SubscribedTopics);
 
             push.ReceiveNotification(new Dictionary<string, object> { ["aps.alert.title"] = "Match day", ["aps.alert.body"] = "Kick-off at 3" });

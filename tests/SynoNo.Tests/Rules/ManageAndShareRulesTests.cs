@@ -62,16 +62,21 @@ namespace SynoNo.Tests.Rules
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
                 Phone.Store(new Organisation { Id = 101, Name = "Riverside Rugby Club" });
-                Phone.Store(Clip(1, "Kept", HighlightType.Kept, 101, "Riverside Rugby Club"));
+                Phone.Store(Clip(1, "Kept", HighlightType.Kept, 101, "Riverside Rugby Club"),
+                    Clip(2, "Chosen", HighlightType.Kept, 101, "Riverside Rugby Club"));
             });
-            var vm = (ManageAndShareViewModel) (await Open<ManageAndShare>(phone, 1)).BindingContext;
-            var video = "file://" + Path.Combine(Phone.Documents, "HighlightVideo", "h1.mp4");
+            var page = await Open<ManageAndShare>(phone, 1);
+            var vm = (ManageAndShareViewModel) page.BindingContext;
+            TapTile(page, vm.Highlights.Single());
+            await Phone.WaitUntil(() => vm.Name == "Chosen");
+            var video = "file://" + Path.Combine(Phone.Documents, "HighlightVideo", "h2.mp4");
 
             vm.PlayVideoCommand.Execute(null);
             var player = (FullScreenPlayerViewModel) (await phone.WaitForPage<FullScreenPlayer>()).BindingContext;
             Assert.Equal((video, true), (player.VideoPath, player.CanClose));
             player.CloseCommand.Execute(null);
             await phone.WaitForPage<ManageAndShare>();
+            Assert.Equal((2, "Chosen"), (vm.HighlightId, vm.Name)); // back on the chosen highlight
 
             DeviceDisplay.SetOrientation(DisplayOrientation.Landscape);
             player = (FullScreenPlayerViewModel) (await phone.WaitForPage<FullScreenPlayer>()).BindingContext;

@@ -15,18 +15,20 @@ namespace SynoNo.Tests.Rules
     public class TeamAndTagManagerTests
     {
         [Fact]
-        public async Task DownloadTeams_ReplacesOnlyThatOrganisationsTeams()
+        public async Task DownloadTeams_ReplacesOnlyThatOrganisationsTeams_AndSportsAreTheOrganisations()
         {
             await using var phone = await Phone.StartAsync();
             var store = ServiceLocator.Current.GetInstance<ITeamStore>();
-            store.AddRange(new[] { new Team { OrganisationId = 101, TeamName = "Old" }, new Team { OrganisationId = 102, TeamName = "Kept" } });
+            store.AddRange(new[] { new Team { OrganisationId = 101, TeamName = "Old" }, new Team { OrganisationId = 102, TeamName = "Kept", Sport = "Netball" } });
+            var manager = ServiceLocator.Current.GetInstance<ITeamManager>();
 
-            await ServiceLocator.Current.GetInstance<ITeamManager>().DownloadTeams(101);
+            await manager.DownloadTeams(101);
 
             var teams = store.All();
             Assert.Equal(new[] { "Kept" }, teams.Where(x => x.OrganisationId == 102).Select(x => x.TeamName));
             Assert.Equal(new[] { ("1st XV", (int?) 1001, (int?) null), ("U16 A", 1002, 55002), ("Social", null, 55003) },
                 teams.Where(x => x.OrganisationId == 101).Select(x => (x.TeamName, x.TeamId, x.ExternalTeamId)));
+            Assert.Equal(new[] { "Rugby", "Touch" }, manager.AllSports(101));
         }
 
         [Fact]

@@ -57,8 +57,9 @@ namespace SynoNo.Pages.ManageHighlight
             base.OnAppearing();
 
             // Reloads on every appearance, so edits made on another page show up when the user
-            // comes back.
-            _vm.Load(_highlightId);
+            // comes back; once one is loaded, the highlight on screen is reloaded, which may be one
+            // chosen from the list below.
+            _vm.Load(_vm.HighlightId > 0 ? _vm.HighlightId : _highlightId);
 
             _deviceDisplayService.SubscribeScreenMetricsChanged(DeviceDisplayOnScreenMetricsChanged);
         }

@@ -237,9 +237,9 @@ namespace SynoNo.Pages.Video
 
         private void Video_OnClicked(object sender, EventArgs e)
         {
-            // A faded-out control means playback is running. The first tap reveals the control and
+            // A faded-out control on a running player: the first tap reveals the control and
             // pauses.
-            if (PlayOrPause.Opacity <= 0.1)
+            if (PlayOrPause.Opacity <= 0.1 && _vm.PlayerStatus == MediaPlayerStatus.Playing)
             {
                 PlayOrPause.Opacity = 1;
                 _vm.Pause();

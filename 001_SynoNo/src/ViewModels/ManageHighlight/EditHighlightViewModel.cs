@@ -659,7 +659,7 @@ namespace SynoNo.ViewModels.ManageHighlight
 
         public void AddTag(int tagId, string tagName)
         {
-            HighlightTag temp = new HighlightTag { Id = tagId, TagName = tagName };
+            HighlightTag temp = new HighlightTag { HighlightId = Highlight.Id, TagId = tagId, TagName = tagName };
             // Duplicates are detected by name rather than id, so adding the same name twice does
             // nothing.
             var hasTag = Tags.Any(x => x.TagName == tagName);
@@ -669,14 +669,8 @@ namespace SynoNo.ViewModels.ManageHighlight
             // still keeps the tag.
             Tags.Add(temp);
             TempTags.Add(temp);
-            _highlightManager.AddTagToHighlight(
-                new HighlightTag
-                {
-                    HighlightId = Highlight.Id,
-                    TagId = tagId,
-                    TagName = tagName
-                }
-            );
+            // The listed tag is the stored row itself, so RemoveTag deletes that row.
+            _highlightManager.AddTagToHighlight(temp);
 
             OnPropertyChanged(nameof(TagListHeight));
         }

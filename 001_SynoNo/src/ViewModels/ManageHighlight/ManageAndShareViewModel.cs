@@ -36,6 +36,7 @@ namespace SynoNo.ViewModels.ManageHighlight
         private Command _saveToGalleryCommand;
         private Command _selectPhotoCommand;
         private Command _shareCommand;
+        private string _tags;
         private string _team;
         private string _videoPath;
         private string _videoThumbnail;
@@ -209,6 +210,17 @@ namespace SynoNo.ViewModels.ManageHighlight
             }
         }
 
+        public string Tags
+        {
+            get => _tags;
+            private set
+            {
+                if (string.Equals(_tags, value, StringComparison.Ordinal)) return;
+                _tags = value;
+                OnPropertyChanged();
+            }
+        }
+
         public string Team
         {
             get => _team;
@@ -259,6 +271,7 @@ namespace SynoNo.ViewModels.ManageHighlight
             Name = highlight.Name;
             Organisation = highlight.Organisation;
             Team = highlight.TeamName;
+            Tags = highlight.TagsCsv;
             CreateDate = highlight.CreateDate;
 
 
