@@ -203,14 +203,15 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         private void RenderList(IVisualElementRenderer pageRenderer, ListView list)
         {
+            var cells = ((ITemplatedItemsView<Cell>) list).TemplatedItems;
             void RenderContent()
             {
-                var cells = ((ITemplatedItemsView<Cell>) list).TemplatedItems.OfType<ViewCell>().Select(c => c.View);
-                foreach (var view in new[] { list.HeaderElement as View }.Concat(cells).Where(v => v != null).ToList())
+                var cellViews = cells.OfType<ViewCell>().Select(c => c.View);
+                foreach (var view in new[] { list.HeaderElement as View }.Concat(cellViews).Where(v => v != null).ToList())
                     foreach (var element in new Element[] { view }.Concat(view.Descendants())) RenderElement(pageRenderer, element);
             }
             list.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(ListView.HeaderElement)) RenderContent(); };
-            ((INotifyCollectionChanged) ((ITemplatedItemsView<Cell>) list).TemplatedItems).CollectionChanged += (sender, e) => RenderContent();
+            ((INotifyCollectionChanged) cells).CollectionChanged += (sender, e) => RenderContent();
             RenderContent();
         }
     }
