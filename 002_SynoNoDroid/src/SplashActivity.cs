@@ -12,10 +12,11 @@ namespace SynoNo.Droid
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            // Hands off to MainActivity at once; this activity exists so the splash theme shows
-            // while the app starts.
+            // Hands off to MainActivity at once and finishes, so back does not return to it; this
+            // activity exists so the splash theme shows while the app starts.
             var intent = new Intent(this, typeof(MainActivity));
             StartActivity(intent);
+            Finish();
         }
     }
 }

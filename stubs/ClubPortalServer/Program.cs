@@ -223,7 +223,7 @@ namespace ClubPortalServer
                         Video = upload.VideoData, Thumbnail = upload.ThumbnailData, VideoFileName = upload.VideoFileName ?? "video.mp4"
                     };
                     clips.Add(clip);
-                    return Results.Json(new { HighlightId = clip.Id, VideoUrl = MediaUrl(req, clip, "video"), ThumbnailUrl = MediaUrl(req, clip, "thumbnail") });
+                    return Reply(req, new { HighlightId = clip.Id, VideoUrl = MediaUrl(req, clip, "video"), ThumbnailUrl = MediaUrl(req, clip, "thumbnail") });
                 }
             });
 
@@ -299,6 +299,15 @@ namespace ClubPortalServer
         /// OAuth token-endpoint error; "account_notlinked" is the one the client raises as ApiAuthProviderException.
         /// </summary>
         private static IResult OAuthError(string error, string description) => Results.Json(new { error, error_description = description }, statusCode: 400);
+
+        /// <summary>BSON for a client that asks for it in its Accept header, else JSON.</summary>
+        private static IResult Reply(HttpRequest req, object value)
+        {
+            if (!req.Headers.Accept.ToString().Contains("application/bson")) return Results.Json(value);
+            var body = new MemoryStream();
+            using (var writer = new BsonDataWriter(body)) new Newtonsoft.Json.JsonSerializer().Serialize(writer, value);
+            return Results.Bytes(body.ToArray(), "application/bson");
+        }
 
         private static IResult Bad(string message) => Results.Json(new { Message = message }, statusCode: 400);
 

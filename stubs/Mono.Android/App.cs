@@ -42,6 +42,10 @@ namespace Android.App
             Window.DecorView.AddView(view);
         }
 
+        /// <summary>Set by Finish: the activity leaves the back stack.</summary>
+        public bool IsFinishing { get; private set; }
+        public void Finish() => IsFinishing = true;
+
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
         protected virtual void OnResume() { }
@@ -181,7 +185,12 @@ namespace Java.Lang
         public Exception(string message) : base(message) { }
     }
 
-    public class IllegalStateException : Exception
+    public class RuntimeException : Exception
+    {
+        public RuntimeException(string message) : base(message) { }
+    }
+
+    public class IllegalStateException : RuntimeException
     {
         public IllegalStateException(string message) : base(message) { }
     }

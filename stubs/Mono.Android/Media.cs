@@ -92,6 +92,7 @@ namespace Android.Media
             : keyCode == MetadataKey.VideoRotation && _known ? _rotation.ToString() : null;
 
         public Bitmap GetFrameAtTime(long timeUs, Option option) => new Bitmap(160, 90);
+        public void Release() { }
     }
 
     /// <summary>A stand-in video has one video track of 100 ms sync samples; each sample holds its length.</summary>
@@ -110,6 +111,7 @@ namespace Android.Media
         public MediaExtractorSampleFlags SampleFlags => AtSample ? MediaExtractorSampleFlags.Sync : MediaExtractorSampleFlags.None;
         public void SetDataSource(string path) => _known = StandInVideo.TryRead(path, out _durationMs, out _);
         public void SelectTrack(int index) => _selected = true;
+        public void Release() { }
 
         public MediaFormat GetTrackFormat(int index)
         {
@@ -137,7 +139,10 @@ namespace Android.Media
         }
     }
 
-    /// <summary>Creates its output file at once; Stop writes it with the length of the samples written.</summary>
+    /// <summary>
+    /// Creates its output file at once; Stop writes it with the length of the samples written. Start
+    /// throws when no track was added, as Android does.
+    /// </summary>
     public class MediaMuxer : Java.Lang.Object
     {
         private readonly string _path;
@@ -153,7 +158,7 @@ namespace Android.Media
 
         public int AddTrack(MediaFormat format) => _tracks++;
         public void SetOrientationHint(int degrees) => _orientationHint = degrees;
-        public void Start() => _started = true;
+        public void Start() => _started = _tracks > 0 ? true : throw new Java.Lang.IllegalStateException("Failed to start the muxer");
         public void Release() { }
 
         public void WriteSampleData(int trackIndex, Java.Nio.ByteBuffer byteBuf, MediaCodec.BufferInfo bufferInfo)

@@ -441,6 +441,8 @@ namespace Android.Graphics
             return true;
         }
 
+        public void Recycle() { }
+
         public enum CompressFormat { Jpeg, Png, Webp }
     }
 

@@ -2,7 +2,7 @@
 // online on WiFi, version 1.0.0). Members keep the package's shapes, since the shared code is compiled
 // against the package. Preferences are kept in memory; Browser and Share record the last request.
 // Stand-in-only members, for whoever plays the device's user (the launcher, a test):
-// Browser.LastUri, Share.LastRequest, Connectivity.SetNetworkAccess, DeviceDisplay.SetOrientation.
+// Browser.LastUri, Share.LastRequest, Share.NextError, Connectivity.SetNetworkAccess, DeviceDisplay.SetOrientation.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -274,8 +274,14 @@ namespace Xamarin.Essentials
         /// </summary>
         public static ShareRequestBase LastRequest { get; private set; }
 
+        /// <summary>Stand-in only: an error the next text request fails with (the share sheet cannot open).</summary>
+        public static Exception NextError { get; set; }
+
         public static Task RequestAsync(ShareTextRequest request)
         {
+            var error = NextError;
+            NextError = null;
+            if (error != null) return Task.FromException(error);
             LastRequest = request ?? throw new ArgumentNullException(nameof(request));
             return Task.CompletedTask;
         }

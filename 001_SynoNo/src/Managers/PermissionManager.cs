@@ -63,7 +63,7 @@ namespace SynoNo.Managers
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await _dialogService.AlertAsync("Permission Denied", $"This app needs permission to ${permission}. Please adjust your settings.", "OK");
+                        await _dialogService.AlertAsync("Permission Denied", $"This app needs permission to {permission}. Please adjust your settings.", "OK");
                     });
                 }
             }

@@ -30,8 +30,7 @@ namespace SynoNo.Managers
 
         /// <summary>
         /// Equal versions need nothing; a higher public major version forces an update; any other
-        /// difference, including a public version older than the installed one, goes down the minor
-        /// path.
+        /// higher public version goes down the minor path, and an older one needs nothing.
         /// </summary>
         public async Task UpdateCheck()
         {
@@ -48,7 +47,7 @@ namespace SynoNo.Managers
             {
                 await HandleMajorUpgrade(currentPublicVersionNumber);
             }
-            else
+            else if (parsedPublicVersion > _currentVersion)
             {
                 await HandleMinorUpgrade(currentPublicVersionNumber);
             }

@@ -25,7 +25,9 @@ namespace SynoNo.Droid.CustomRenderers
             ApplyControlSettings();
             if (Control != null)
             {
-                // Raw touches are watched so the BetterSlider hears about press and release.
+                // Raw touches are watched so the BetterSlider hears about press and release; the
+                // control is kept for a new element, so it is subscribed once.
+                Control.Touch -= ControlOnTouch;
                 Control.Touch += ControlOnTouch;
             }
         }

@@ -76,9 +76,9 @@ namespace SynoNo.Droid.CustomRenderers
 
             switch (e.Action & MotionEventActions.Mask)
             {
-                case MotionEventActions.Down:
-                    // The starting spacing is read here; each Move compares against the spacing of
-                    // the previous Move, not the pinch start.
+                case MotionEventActions.PointerDown:
+                    // The starting spacing is read when the second finger lands; each Move compares
+                    // against the spacing of the previous Move, not the pinch start.
                     oldDist = getFingerSpacing(e);
                     break;
                 case MotionEventActions.Move:
@@ -110,11 +110,10 @@ namespace SynoNo.Droid.CustomRenderers
                 int currentZoom = param.Zoom;
                 if (isZoomIn && currentZoom < maxZoom)
                 {
-                    // Zoom is clamped to 0..MaxZoom; a zoom-in request at MaxZoom falls into the
-                    // else branch and steps one level down.
+                    // Zoom is clamped to 0..MaxZoom; a zoom-in request at MaxZoom stays there.
                     currentZoom++;
                 }
-                else if (currentZoom > 0)
+                else if (!isZoomIn && currentZoom > 0)
                 {
                     currentZoom--;
                 }
@@ -197,6 +196,9 @@ namespace SynoNo.Droid.CustomRenderers
                 }
                 catch (Exception)
                 {
+                    _mediaRecorder.Reset();
+                    CommonServiceLocator.ServiceLocator.Current.GetInstance<SynoNo.Core.Abstractions.IDialogService>()
+                        .Toast("The camera could not start recording; tap record to try again.", true);
                 }
             }
         }
@@ -316,10 +318,16 @@ namespace SynoNo.Droid.CustomRenderers
             var disp = _activity.WindowManager.DefaultDisplay;
             if (disp.Rotation == SurfaceOrientation.Rotation0)
             {
-                // Rotation0 maps to 90 degrees and Rotation270 to 180; other rotations keep the
-                // value set earlier.
+                // Rotation0 maps to 90 degrees, Rotation90 to 0 and Rotation270 to 180; Rotation180
+                // keeps the value set earlier.
                 _orientation = 90;
                 _currentCamera.SetDisplayOrientation(90);
+            }
+
+            if (disp.Rotation == SurfaceOrientation.Rotation90)
+            {
+                _orientation = 0;
+                _currentCamera.SetDisplayOrientation(0);
             }
 
             if (disp.Rotation == SurfaceOrientation.Rotation270)
@@ -334,10 +342,26 @@ namespace SynoNo.Droid.CustomRenderers
 
         private void RecordBtnTapped(object sender, EventArgs e)
         {
+            // With nothing recording (the recorder failed to start) the tap tries to start again.
+            if (!_isRecording)
+            {
+                StartRecordingVideoToNewFile();
+                return;
+            }
+
             // Stopping finalizes the current file, and its path is copied before
-            // StartRecordingVideoToNewFile replaces _tempVideoPath.
-            _mediaRecorder.Stop();
+            // StartRecordingVideoToNewFile replaces _tempVideoPath. Stop throws when the recorder has
+            // no data yet, right after starting; that file is dropped and recording starts over.
             _isRecording = false;
+            try
+            {
+                _mediaRecorder.Stop();
+            }
+            catch (RuntimeException)
+            {
+                StartRecordingVideoToNewFile();
+                return;
+            }
             var copiedVideo = string.Copy(_tempVideoPath);
             _recordBtn.SetBackgroundResource(Resource.Drawable.progressring);
             _recordBtn.Animate().Rotation(180).SetDuration(3000).Start();
@@ -428,17 +452,21 @@ namespace SynoNo.Droid.CustomRenderers
 
         private void StopRecordingAndCleanup()
         {
-            // IllegalStateException is ignored, since Stop throws it when the recorder is not
-            // recording.
+            // Stop throws when the recorder is not recording (IllegalStateException) or has no data
+            // yet; either is ignored. The released recorder is dropped, so recording starts afresh
+            // when the page's camera surface is back.
             try
             {
                 _mediaRecorder?.Stop();
-                _mediaRecorder?.Release();
-                _currentCamera?.StopPreview();
             }
-            catch (IllegalStateException)
+            catch (RuntimeException)
             {
             }
+
+            _isRecording = false;
+            _mediaRecorder?.Release();
+            _mediaRecorder = null;
+            _currentCamera?.StopPreview();
         }
     }
 }

@@ -21,11 +21,11 @@ namespace SynoNo.Droid.Utils
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
 
-            // Names go down to the second, so two calls in the same second give the same path.
-            string tmpVideo = Path.Combine(dir, DateTime.Now.ToString("yyMMdd_HHmmss") + ".mp4");
+            // Names go down to the millisecond, so a new recording never takes the last one's path.
+            string tmpVideo = Path.Combine(dir, DateTime.Now.ToString("yyMMdd_HHmmssfff") + ".mp4");
 
             if (create)
-                File.Create(tmpVideo, 1);
+                File.Create(tmpVideo, 1).Dispose();
             return tmpVideo;
         }
 
@@ -40,7 +40,7 @@ namespace SynoNo.Droid.Utils
 
             // The relative path is kept alongside the full one so the full path can be rebuilt
             // with GetFileLocation.
-            file.AppRelativeFilePath = "HighlightVideo/" + DateTime.Now.ToString("yyMMdd_HHmmss") + ".mp4";
+            file.AppRelativeFilePath = "HighlightVideo/" + DateTime.Now.ToString("yyMMdd_HHmmssfff") + ".mp4";
 
             file.FullFilePath = Path.Combine(AndroidVideo.GetMyDocumentsPath(), file.AppRelativeFilePath);
             if (!Directory.Exists(file.FullFileDirectory))
@@ -90,8 +90,9 @@ namespace SynoNo.Droid.Utils
                 fileLocation = trimmer.Trim(0, durationMs, videoUrl, true);
             }
 
-            // Always reports true; all the work runs synchronously before the task is returned.
-            return await Task.FromResult((true, fileLocation));
+            // Reports false when the trim failed; all the work runs synchronously before the task is
+            // returned.
+            return await Task.FromResult((fileLocation != null, fileLocation));
         }
 
         public static  FileLocation GetThumb(string videoFile)
@@ -102,10 +103,13 @@ namespace SynoNo.Droid.Utils
             // JPEG quality is 80.
             var image = mmr.GetFrameAtTime(1000000, Option.ClosestSync);
             var thumb = GetNewJpgPhotoHighlightFileLocation();
-            FileStream stream = new FileStream(thumb.FullFilePath, FileMode.Create);
-            image.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg,80, stream);
-            stream.Flush();
-            stream.Close();
+            using (FileStream stream = new FileStream(thumb.FullFilePath, FileMode.Create))
+            {
+                image.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg,80, stream);
+                stream.Flush();
+            }
+            image.Recycle();
+            mmr.Release();
             
             return thumb;
         }
@@ -116,6 +120,7 @@ namespace SynoNo.Droid.Utils
             mmr.SetDataSource(filePath);
             // Duration metadata is in ms; long.Parse throws if the value is missing.
             var value = long.Parse(mmr.ExtractMetadata(MetadataKey.Duration));
+            mmr.Release();
 
             return value;
         }

@@ -80,6 +80,7 @@ namespace SynoNo.Droid.Utils
                     muxer.SetOrientationHint(degrees);
                 }
             }
+            retriever.Release();
 
             if (startMs > 0)
             {
@@ -134,14 +135,18 @@ namespace SynoNo.Droid.Utils
             }
             catch (Java.Lang.IllegalStateException)
             {
-                // For a malformed source the output location is still returned, and the input is
-                // not deleted.
+                // For a malformed source the partial output is deleted and null returned, and the
+                // input is not deleted.
                 Console.WriteLine("The source video file is malformed");
+                new Java.IO.File(output.FullFilePath).Delete();
+                output = null;
             }
             finally
             {
-                // Release runs on every path, so the muxer is freed even after a failure.
+                // Release runs on every path, so the muxer and extractor are freed even after a
+                // failure.
                 muxer.Release();
+                extractor.Release();
             }
             return output;
         }
@@ -155,7 +160,7 @@ namespace SynoNo.Droid.Utils
                 case MediaExtractorSampleFlags.Sync:
                     return MediaCodecBufferFlags.SyncFrame;
                 case MediaExtractorSampleFlags.Encrypted:
-                    return MediaCodecBufferFlags.SyncFrame;
+                    return MediaCodecBufferFlags.None;
             }
             // Any combination of flags, such as a sync sample that is also encrypted, falls
             // through to this throw.

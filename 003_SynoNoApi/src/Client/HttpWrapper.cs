@@ -53,8 +53,7 @@ namespace SynoNo.Api.Client
 		}
 		
 		/// <summary>
-		/// Serialises the body as BSON and asks for BSON back, but the reply is then read as JSON
-		/// text.
+		/// Serialises the body as BSON and asks for BSON back; a JSON reply is read too.
 		/// </summary>
 		public async Task<T> PostBson<T>(string url, object data)
 		{
@@ -228,13 +227,17 @@ namespace SynoNo.Api.Client
 
 		private async Task<T> ProcessBsonResult<T>(HttpResponseMessage response)
 		{
+			if (response.Content.Headers.ContentType?.MediaType == "application/bson")
+				using (var bson = new BsonReader(await response.Content.ReadAsStreamAsync()))
+					return new JsonSerializer().Deserialize<T>(bson);
+
 			var result = await response.Content.ReadAsStringAsync();
 			
 			return JsonConvert.DeserializeObject<T>(result);
 		}
 		
 		/// <summary>
-		/// Always deserialises the body as JSON text.
+		/// Deserialises the body as JSON text, or as BSON when the server sends that.
 		/// </summary>
 		private async Task<T> ProcessResult<T>(HttpResponseMessage response)
 		{
@@ -246,7 +249,7 @@ namespace SynoNo.Api.Client
 
 				if (contentType.Any(x => x == "application/bson"))
 				{
-					var asBytes = Convert.FromBase64String(result);
+					return await ProcessBsonResult<T>(response);
 				}
 			}
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using SynoNo.Core;
 using SynoNo.Data.PersistenceModels;
@@ -21,6 +22,7 @@ namespace SynoNo.Tests.Jobs
             var find = await phone.WaitForPage<FindOrganisation>();
             Assert.Equal("Find Club or School", find.Title);
             Assert.True(Preferences.ContainsKey(AppSettings.PermissionsCompleteKey));
+            Assert.True(Android.App.StandInActivityManager.Activities.OfType<SynoNo.Droid.SplashActivity>().Last().IsFinishing);
         }
 
         [Fact]

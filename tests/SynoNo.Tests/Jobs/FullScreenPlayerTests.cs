@@ -72,6 +72,8 @@ namespace SynoNo.Tests.Jobs
             bar.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, 5, 5, MetaKeyStates.None));
             slider.Value = 0.2;
             Assert.Equal(TimeSpan.FromSeconds(5), _player.Position);
+            await _player.Seek(TimeSpan.FromMilliseconds(4500));
+            Assert.Equal("04:50 / 10:00", page.FindByName<Label>("Time").Text);
 
             vm.ChangeSpeedCommand.Execute(null);
             Assert.Equal((true, PlaySpeed.SlowMotion), (vm.IsSloMo, _player.Speed));

@@ -19,7 +19,7 @@ namespace SynoNo.Tests.Jobs
     public class RecordTests
     {
         [Fact]
-        public async Task Landscape_RecordsAHighlightLikeTheLastOne_PortraitLeaves()
+        public async Task Landscape_RecordsAHighlightLikeTheLastOne_AgainAfterBeingCovered_PortraitLeaves()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
@@ -47,6 +47,13 @@ namespace SynoNo.Tests.Jobs
             Assert.Equal("Try", ServiceLocator.Current.GetInstance<IHighlightTagStore>().Query(t => t.HighlightId == 2).Single().TagName);
             Assert.True(File.Exists(Path.Combine(Phone.Documents, made.AppRelativeVideoPath)));
             Assert.True(File.Exists(Path.Combine(Phone.Documents, made.AppRelativeThumbImagePath)));
+
+            // Back on the camera after another page covered it, it records again.
+            await camera.Navigation.PushAsync(new Xamarin.Forms.ContentPage());
+            await camera.Navigation.PopAsync();
+            await Task.Delay(1100);
+            ((ViewGroup) FormsPlatform.GetRenderer(camera).View).FindViewById(Resource.Id.recordBtn).PerformClick();
+            await Phone.WaitUntil(() => store.All().Count == 3 && !store.All().Last().IsProcessing);
 
             display.Rotation = SurfaceOrientation.Rotation0;
             DeviceDisplay.SetOrientation(DisplayOrientation.Portrait);

@@ -13,6 +13,7 @@ using SynoNo.Pages.Picker;
 using SynoNo.Pages.Video;
 using SynoNo.ViewModels.ManageHighlight;
 using SynoNo.ViewModels.Modal;
+using Plugin.MediaManager.Abstractions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -30,7 +31,7 @@ namespace SynoNo.Tests.Rules
         };
 
         [Fact]
-        public async Task SaveNeedsOrganisationAndName_AndAnotherOrganisationClearsTheTeam()
+        public async Task SaveNeedsOrganisationAndName_AndAnotherOrganisationClearsTheTeam_ItsLateTeamsAnswerIsDropped()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
@@ -57,6 +58,11 @@ namespace SynoNo.Tests.Rules
             vm.SelectOrganisationCommand.Execute(null);
             await Phone.WaitUntil(() => phone.Dialogs.Count(d => d.StartsWith("Highlight for")) == 2);
             Assert.Equal(103, vm.OrganisationId);
+
+            vm.OrganisationId = 101; // its teams answer comes after the next choice, and is dropped
+            vm.OrganisationId = null;
+            await Task.Delay(1000);
+            Assert.False(vm.CanPickTeam);
         }
 
         [Fact]
@@ -176,7 +182,7 @@ namespace SynoNo.Tests.Rules
         }
 
         [Fact]
-        public async Task MissingFile_AlertsAndLeaves_LandscapeOpensTheFullScreenPlayer()
+        public async Task MissingFile_AlertsAndLeaves_LandscapeOpensTheFullScreenPlayer_BackOnAStillFrame()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
@@ -188,12 +194,17 @@ namespace SynoNo.Tests.Rules
             await Phone.WaitUntil(() => phone.Dialogs.Contains("File missing: Unable to play file as it is missing."));
             await phone.WaitForPage<OrganisationHighlights>();
 
-            await Open<EditHighlight>(phone, 1);
+            var edit = await Open<EditHighlight>(phone, 1);
+            var vm = (EditHighlightViewModel) edit.BindingContext;
+            await Phone.WaitUntil(() => vm.PlayerStatus == MediaPlayerStatus.Paused); // opened on a still frame
             DeviceDisplay.SetOrientation(DisplayOrientation.Landscape);
             var player = await phone.WaitForPage<FullScreenPlayer>();
             Assert.Equal("file://" + Path.Combine(Phone.Documents, "HighlightVideo", "h1.mp4"), ((ViewModels.Video.FullScreenPlayerViewModel) player.BindingContext).VideoPath);
             DeviceDisplay.SetOrientation(DisplayOrientation.Portrait);
             await phone.WaitForPage<EditHighlight>();
+            await Phone.WaitUntil(() => vm.PlayerStatus == MediaPlayerStatus.Paused); // on a still frame again
+            await Plugin.MediaManager.CrossMediaManager.Current.Seek(System.TimeSpan.FromMilliseconds(4500));
+            Assert.StartsWith("04:50", edit.FindByName<Label>("Time").Text);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace SynoNo.Tests.Rules
         }
 
         [Fact]
-        public async Task Queue_FirstTakesTheLastOrganisation_KeepsTheLast15Seconds_ShortClipsWhole()
+        public async Task Queue_FirstTakesTheLastOrganisation_KeepsTheLast15Seconds_ShortClipsWhole_DropsAFailedTrim()
         {
             await using var phone = await Phone.StartAsync(permissionsDone: false, beforeLaunch: _ =>
             {
@@ -53,10 +53,15 @@ namespace SynoNo.Tests.Rules
             Assert.False(File.Exists(longClip));
             Assert.Empty(manager.GetQueue());
 
-            await Task.Delay(1000); // highlight files are named to the second
             manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = Clip("short.mp4", 4000), RequestedHighlightLength = 15 });
-            made = (await manager.ProcessVideoQueueAsync()).Highlights.Single();
-            Assert.Equal("4000", Length(made));
+            manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = Clip("shorter.mp4", 2000), RequestedHighlightLength = 15 });
+            var broken = Clip("broken.mp4", 0);
+            File.WriteAllText(broken, "not a video");
+            manager.AddToQueue(new HighlightQueue { HighlightClipLastSection = broken, RequestedHighlightLength = 15 });
+            var batch = (await manager.ProcessVideoQueueAsync()).Highlights;
+            Assert.Equal(new[] { "4000", "2000" }, batch.Select(Length)); // each in its own file, made within the same second
+            Assert.Null(manager.GetHighlight(4));
+            Assert.Equal(3, Directory.GetFiles(Phone.Documents + "/HighlightVideo", "*.mp4").Length);
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace SynoNo.Tests.Rules
     public class ManageAndShareRulesTests
     {
         [Fact]
-        public async Task Share_AlertsOfflineAndInProgress_AndSharesAnUploadedLinkWithoutUploadingAgain()
+        public async Task Share_AlertsOfflineInProgressAndAFailedShare_AndSharesAnUploadedLinkWithoutUploadingAgain()
         {
             await using var phone = await Phone.StartAsync(beforeLaunch: _ =>
             {
@@ -50,6 +50,9 @@ namespace SynoNo.Tests.Rules
 
             TapTile(page, vm.Highlights.Single(h => h.Id == 3));
             await Phone.WaitUntil(() => vm.HighlightId == 3);
+            Share.NextError = new InvalidOperationException("No share sheet");
+            vm.ShareCommand.Execute(null);
+            await Phone.WaitUntil(() => phone.Dialogs.Contains("Error: No share sheet") && !vm.IsSharing);
             vm.ShareCommand.Execute(null);
             await Phone.WaitUntil(() => !vm.IsSharing);
             Assert.Equal(string.Format(AppSettings.ShareFormat, 77), Assert.IsType<ShareTextRequest>(Share.LastRequest).Uri);

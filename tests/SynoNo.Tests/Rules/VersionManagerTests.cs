@@ -44,7 +44,7 @@ namespace SynoNo.Tests.Rules
         }
 
         [Fact]
-        public async Task OtherDifference_PromptsPerVersion_UntilIgnored_SameVersionNeverPrompts()
+        public async Task NewerMinor_PromptsPerVersion_UntilIgnored_SameOrOlderVersionNeverPrompts()
         {
             var ok = true;
             await using var phone = await Phone.StartAsync(beforeLaunch: p =>
@@ -67,7 +67,7 @@ namespace SynoNo.Tests.Rules
                 Assert.Equal(2, Updates(phone).Length);
                 Assert.True(versions.FirstOrDefault(v => v.VersionNumber == "1.1.0").HasIgnored);
 
-                // An older store version takes the same path, with its own record.
+                // An older store version is no update.
                 _store.LatestVersionNumber = "0.9.0";
                 await manager.UpdateCheck();
             }
@@ -76,10 +76,9 @@ namespace SynoNo.Tests.Rules
                 _store.LatestVersionNumber = "1.0.0";
             }
 
-            Assert.Equal("Update available: A new update is available (0.9.0), click OK to update now.", Updates(phone).Last());
-            Assert.Equal(3, Updates(phone).Length);
+            Assert.Equal(2, Updates(phone).Length);
             Assert.Equal(opened + 1, _store.StoreOpenCount);
-            Assert.Equal(new[] { "0.9.0", "1.1.0" }, versions.All().Select(v => v.VersionNumber).OrderBy(v => v));
+            Assert.Equal(new[] { "1.1.0" }, versions.All().Select(v => v.VersionNumber));
         }
 
         /// <summary>

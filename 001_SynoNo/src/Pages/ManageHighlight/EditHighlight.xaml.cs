@@ -87,6 +87,8 @@ namespace SynoNo.Pages.ManageHighlight
             // Handlers are added on each appearance in SetupVideo, so they must be removed here or
             // they would run more than once.
             CrossMediaManager.Current.Stop();
+            // The next appearance loads the clip again, which must again stop on a still frame.
+            _isVideoLoaded = false;
             CrossMediaManager.Current.StatusChanged -= CurrentOnStatusChanged;
             CrossMediaManager.Current.PlayingChanged -= CurrentOnPlayingChanged;
             CrossMediaManager.Current.MediaFinished -= CurrentOnMediaFinished;
@@ -121,11 +123,10 @@ namespace SynoNo.Pages.ManageHighlight
                 var position = e.Position;
                 if (DeviceInfo.Platform == DevicePlatform.Android)
                 {
-                    // On Android only, positions of .093 s or more past a whole second are rounded
-                    // up to the next whole second, e.g. 4.095 s shows as 5 s. Minutes and hours
-                    // are dropped by the new TimeSpan.
-                    if (position.Milliseconds >= 93)
-                        position = new TimeSpan(0, 0, position.Seconds + 1);
+                    // On Android only, positions of .93 s or more past a whole second are rounded
+                    // up to the next whole second, e.g. 4.95 s shows as 5 s.
+                    if (position.Milliseconds >= 930)
+                        position = TimeSpan.FromSeconds(Math.Ceiling(position.TotalSeconds));
                 }
 
                 UpdateTimeDisplay(e.Progress, e.Duration, position);

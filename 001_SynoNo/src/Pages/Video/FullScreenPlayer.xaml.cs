@@ -129,12 +129,11 @@ namespace SynoNo.Pages.Video
             {
                 var position = e.Position;
 
-                // On Android, a position whose millisecond part is 93 or more is rounded up to the
+                // On Android, a position whose millisecond part is 930 or more is rounded up to the
                 // next whole second, dropping the milliseconds. For example, 4.95 s shows as 5 s.
-                // Only the Seconds component is kept, so minutes and hours are lost here.
-                if (DeviceInfo.Platform == DevicePlatform.Android && position.Milliseconds >= 93)
+                if (DeviceInfo.Platform == DevicePlatform.Android && position.Milliseconds >= 930)
                 {
-                    position = new TimeSpan(0, 0, position.Seconds + 1);
+                    position = TimeSpan.FromSeconds(Math.Ceiling(position.TotalSeconds));
                 }
 
                 UpdateTimeDisplay(e.Progress, e.Duration, position);

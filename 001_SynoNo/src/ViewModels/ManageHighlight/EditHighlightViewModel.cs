@@ -473,16 +473,17 @@ namespace SynoNo.ViewModels.ManageHighlight
         private void UpdateCanPickTeam(int orgId)
         {
             // This call is fire-and-forget, so OrganisationId returns at once and CanPickTeam is
-            // set later, off the UI thread. If the organisation changes quickly, an earlier
-            // response can land after a later one and overwrite it.
-            Task.Run(async () => {
+            // set later, off the UI thread. A response for an organisation no longer chosen is
+            // dropped; offline (no response) no team can be picked, and errors are shown.
+            Task.Run(() => ErrorWrapperAsync(async () => {
                 var response = await _sportyApi.Teams.Any(orgId);
-                CanPickTeam = response.HasTeams;
+                if (OrganisationId != orgId) return;
+                CanPickTeam = response?.HasTeams ?? false;
                 if (CanPickTeam)
                 {
                     await _teamManager.DownloadTeams(orgId);
                 }
-            });
+            }));
             }
 
         private string _organisation;

@@ -359,7 +359,7 @@ namespace SynoNo.ViewModels.ManageHighlight
         {
             if (high.CloudId != null)
             {
-                await ShareAsync(high, false);
+                await ErrorWrapperAsync(() => ShareAsync(high, false));
             }
             else
             {

@@ -10,9 +10,9 @@ namespace SynoNo.Core.Models.Search
             FullText = str;
             HighlightedText = searchedQuery;
             OrganisationId = organisationId;
-            // Takes the first searchedQuery.Length characters of str. Throws
-            // ArgumentOutOfRangeException when the query is longer than str.
-            NormalText = str.Substring(0, searchedQuery.Length);
+            // The rest of str after the typed part. Throws ArgumentOutOfRangeException when the
+            // query is longer than str.
+            NormalText = str.Substring(searchedQuery.Length);
         }
 
         public string HighlightedText { get; set; }
