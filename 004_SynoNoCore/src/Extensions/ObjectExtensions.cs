@@ -14,8 +14,7 @@ namespace SynoNo.Core.Extensions
         /// </summary>
         public static Dictionary<string, string> ToDictionary(this object data)
         {
-            var result = data.GetType().GetProperties().ToDictionary(x => x.Name, x => x.GetValue(data)?.ToString() ?? "");
-            return result;
+            return data.GetType().GetProperties().ToDictionary(x => x.Name, x => x.GetValue(data)?.ToString() ?? "");
         }
 
         /// <summary>

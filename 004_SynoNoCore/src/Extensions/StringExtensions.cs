@@ -107,8 +107,7 @@ namespace SynoNo.Core.Extensions
         {
             try
             {
-                var bytes = File.ReadAllBytes(str);
-                return bytes;
+                return File.ReadAllBytes(str);
             }
             catch
             {
