@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using SynoNo.Api.Execptions;
 using SynoNo.Api.Response;
+using SynoNo.Core;
 using SynoNo.Core.Abstractions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
@@ -20,7 +21,7 @@ namespace SynoNo.Api.Client
 	/// </summary>
 	public class HttpWrapper : IHttpWrapper
 	{
-		private const string ApiKey = "YOUR_API_KEY";
+		private const string ApiKey = AppSettings.SportyApiKey;
 
 		private string _baseUrl;
 		private readonly IDeviceIdService _deviceIdService;
