@@ -187,7 +187,7 @@ namespace SynoNo.Data.Managers
                     // On failure both the highlight and its queue entry are removed, so a failed
                     // clip leaves no placeholder row.
                     var result = await _videoProcessor.CreateHighlightAsync(item);
-                    if (!result.Item1)
+                    if (!result.fileCreated)
                     {
                         // Failed
                         _highlightStore.Delete(highlightData);
@@ -197,7 +197,7 @@ namespace SynoNo.Data.Managers
                     {
                         if (highlightData != null)
                         {
-                            var floc = result.Item2;
+                            var floc = result.fileProcessing;
                             var thumbres = _videoProcessor.CreateThumbFromVideo(floc.FullFilePath);
                             // A size that can't be read is left unset rather than failing the
                             // whole item.
@@ -210,7 +210,7 @@ namespace SynoNo.Data.Managers
                             { }
                             highlightData.IsProcessing = false;
                             highlightData.AppRelativeVideoPath = floc.AppRelativeFilePath;
-                            highlightData.AppRelativeThumbImagePath = thumbres.Item2.AppRelativeFilePath;
+                            highlightData.AppRelativeThumbImagePath = thumbres.thumbFile.AppRelativeFilePath;
                             _highlightStore.Update(highlightData);
                             workdone.Highlights.Add(highlightData);
                         }
@@ -264,9 +264,9 @@ namespace SynoNo.Data.Managers
                     }
                 }
 
-                var colocs = highlight.FileLocations();
-                _videoProcessor.DeleteFile(colocs.Video.FullFilePath);
-                _videoProcessor.DeleteFile(colocs.Thumb.FullFilePath);
+                var locations = highlight.FileLocations();
+                _videoProcessor.DeleteFile(locations.Video.FullFilePath);
+                _videoProcessor.DeleteFile(locations.Thumb.FullFilePath);
                 _highlightStore.Delete(highlight);
             }
 
@@ -299,7 +299,7 @@ namespace SynoNo.Data.Managers
                 }
                 try
                 {
-                    var result = await _sportyApi.Highlights.UpdateCloudHighlight(new EditHighlightRequest()
+                    await _sportyApi.Highlights.UpdateCloudHighlight(new EditHighlightRequest()
                     {
                         HighlightId = highlight.CloudId.Value,
                         Name = highlight.Name,
@@ -376,7 +376,7 @@ namespace SynoNo.Data.Managers
                 return;
             }
 
-            // Only top-down highlights are uploaded
+            // Only kept highlights are uploaded
             if (highlight.Mode != HighlightType.Kept)
             {
                 return;
