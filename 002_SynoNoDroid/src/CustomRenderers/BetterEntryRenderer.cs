@@ -38,7 +38,7 @@ namespace SynoNo.Droid.CustomRenderers
             // A 2-pixel stroke in BorderColour with BorderRadius corners replaces the native
             // background.
             gradientDrawable.SetStroke(2, view.BorderColour.ToAndroid());
-            gradientDrawable.SetCornerRadius((float)view.BorderRadius);
+            gradientDrawable.SetCornerRadius(view.BorderRadius);
             Control.SetBackground(gradientDrawable);
         }
     }

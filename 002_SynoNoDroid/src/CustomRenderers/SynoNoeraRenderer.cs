@@ -255,7 +255,7 @@ namespace SynoNo.Droid.CustomRenderers
             // The player is pushed first, then the page below it is removed, so going back from
             // the player does not return to this screen.
             await _page.NavigationService.PushAsync(
-                new FullScreenPlayer(_recentProcessedHighlight.FileLocations().Item1.FullFilePath, 
+                new FullScreenPlayer(_recentProcessedHighlight.FileLocations().Video.FullFilePath, 
                     _recentProcessedHighlight.Id, Core.Enums.VideoPlayerCloseAction.OpenEditHighlight, 
                     true), false, false);
             _page.NavigationService.RemovePageUnderCurrent();
@@ -384,7 +384,7 @@ namespace SynoNo.Droid.CustomRenderers
             {
                 HighlightClipLastSection = copiedVideo,
                 HighlightClipFirstSection = null,
-                RequestedHighlightLength = 15,
+                RequestedHighlightLength = Core.AppSettings.TrimmedVideoLength,
             });
 
             StartRecordingVideoToNewFile();
@@ -415,7 +415,7 @@ namespace SynoNo.Droid.CustomRenderers
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     _videoThumb.SetImageBitmap(
-                        BitmapFactory.DecodeFile(_recentProcessedHighlight.FileLocations().Item2.FullFilePath));
+                        BitmapFactory.DecodeFile(_recentProcessedHighlight.FileLocations().Thumb.FullFilePath));
                     _videoThumb.Alpha = 1;
                     // The thumbnail stays fully visible for 6 seconds and then fades.
                     Device.StartTimer(TimeSpan.FromSeconds(6), HideVideoThumb);

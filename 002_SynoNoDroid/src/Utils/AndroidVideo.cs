@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Android.Media;
 using Environment = System.Environment;
 using System.IO;
+using SynoNo.Core;
 using SynoNo.Core.Models.Files;
 using Exception = System.Exception;
 
@@ -17,7 +18,7 @@ namespace SynoNo.Droid.Utils
         /// <returns></returns>
         public static string GetNewTempVideoFile(bool create)
         {
-            var dir = Path.Combine(GetMyDocumentsPath(), "TempVideo");
+            var dir = Path.Combine(GetMyDocumentsPath(), AppSettings.TempVideoFolderName);
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
 
@@ -51,9 +52,7 @@ namespace SynoNo.Droid.Utils
 
         public static string GetMyDocumentsPath()
         {
-            string folder =
-                Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            return folder;
+            return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         }
 
         public static FileLocation GetNewJpgPhotoHighlightFileLocation()

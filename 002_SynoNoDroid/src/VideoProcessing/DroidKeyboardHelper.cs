@@ -18,7 +18,7 @@ namespace SynoNo.Droid.VideoProcessing
             if (inputMethodManager != null && context is Android.App.Activity activity)
             {
                 // The token is null when no view has focus.
-                var token = (context as Android.App.Activity)?.CurrentFocus?.WindowToken;
+                var token = activity.CurrentFocus?.WindowToken;
                 inputMethodManager.HideSoftInputFromWindow(token, HideSoftInputFlags.None);
 
                 activity.Window.DecorView.ClearFocus();

@@ -23,9 +23,8 @@ namespace SynoNo.Droid.VideoProcessing
         public async Task<(bool fileCreated, FileLocation fileProcessing)> CreateHighlightAsync(
             HighlightQueue queuedItem)
         {
-            var result = await AndroidVideo.TrimVideo(queuedItem.HighlightClipLastSection,
+            return await AndroidVideo.TrimVideo(queuedItem.HighlightClipLastSection,
                     queuedItem.RequestedHighlightLength, false);
-            return (result.Item1, result.Item2);
         }
 
         /// <summary>
@@ -43,16 +42,16 @@ namespace SynoNo.Droid.VideoProcessing
                 Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDcim)
                     ?.ToString();
             // Copies go into a SynoNo folder under the public DCIM directory.
-            var exifDir = picturesDirectory + "/" + "SynoNo";
-            if (!Directory.Exists(exifDir))
+            var galleryDir = picturesDirectory + "/" + "SynoNo";
+            if (!Directory.Exists(galleryDir))
             {
-                Directory.CreateDirectory(exifDir);
+                Directory.CreateDirectory(galleryDir);
             }
 
             var fileName = Path.GetFileName(videoFile);
             try
             {
-                var newFile = Path.Combine(exifDir, fileName);
+                var newFile = Path.Combine(galleryDir, fileName);
                 // Without overwrite, File.Copy throws if a file of that name is already there, and
                 // the callback then gets false.
                 File.Copy(videoFile, newFile);
@@ -88,7 +87,7 @@ namespace SynoNo.Droid.VideoProcessing
         {
             // Clears only the files in TempVideo; a file that cannot be deleted is skipped so the
             // rest are still removed.
-            string path =Path.Combine(AndroidVideo.GetMyDocumentsPath(), "TempVideo");
+            string path =Path.Combine(AndroidVideo.GetMyDocumentsPath(), AppSettings.TempVideoFolderName);
 
             if (!Directory.Exists(path)) return;
             DirectoryInfo di = new DirectoryInfo(path);
