@@ -47,12 +47,12 @@ namespace SynoNo
                     {
                         // Throws KeyNotFoundException if the payload lacks either aps key; the
                         // empty catch then drops the push without showing anything.
-                        var data = p.Data["aps.alert.title"].ToString();
+                        var title = p.Data["aps.alert.title"].ToString();
                         var body = p.Data["aps.alert.body"].ToString();
 
                         // Not awaited, so the handler returns at once and any failure of the
                         // dialog itself is not observed.
-                        UserDialogs.Instance.AlertAsync(body, data);
+                        UserDialogs.Instance.AlertAsync(body, title);
                     }
                     catch (Exception)
                     {

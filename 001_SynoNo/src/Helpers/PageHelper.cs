@@ -49,8 +49,8 @@ namespace SynoNo.Helpers
                 return false;
             }
 
-            var pageUnderPopup = currentPage.Navigation.NavigationStack[indexOfPageUnderCurrent];
-            return pageUnderPopup is T;
+            var pageUnderCurrent = currentPage.Navigation.NavigationStack[indexOfPageUnderCurrent];
+            return pageUnderCurrent is T;
         }
     }
 }

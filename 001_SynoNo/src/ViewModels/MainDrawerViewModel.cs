@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using SynoNo.Core;
 using SynoNo.Core.Abstractions;
 using SynoNo.Core.Enums;
 using SynoNo.Data.PersistenceModels;
@@ -51,7 +52,7 @@ namespace SynoNo.ViewModels
             InitCommand.Execute(null);
             // Reloads the list when the find-organisation page reports a change; Dispose removes
             // this subscription so the hub stops calling this instance.
-            messageHub.Subscribe<FindOrganisationViewModel>(this, "OrganisationsChanged", OrganisationsChanged);
+            messageHub.Subscribe<FindOrganisationViewModel>(this, MessagingKeys.OrganisationsChanged, OrganisationsChanged);
         }
 
         public Command UsernameHitCommand
@@ -251,10 +252,10 @@ namespace SynoNo.ViewModels
 
 	    public void Dispose()
 	    {
-	        _messageHub.UnSubscribe<FindOrganisationViewModel>(this, "OrganisationsChanged");
+	        _messageHub.UnSubscribe<FindOrganisationViewModel>(this, MessagingKeys.OrganisationsChanged);
 	        // Removes a "LoginChanged" subscription from the hub. The constructor subscribes only
 	        // to "OrganisationsChanged".
-	        _messageHub.UnSubscribe<object>(this, "LoginChanged");
+	        _messageHub.UnSubscribe<object>(this, MessagingKeys.LoginChanged);
 	    }
     }
 }

@@ -172,10 +172,10 @@ namespace SynoNo.ViewModels
             // The HTTP wrapper and the API client are both resolved from the service locator and
             // given the new base address, so requests made after this go to the chosen server.
             ServiceLocator.Current.GetInstance<IHttpWrapper>().UpdateBaseUrl(AppSettings.SportyApiDomain);
-            ((SportyApi)ServiceLocator.Current.GetInstance<ISportyApi>()).UpdateBaseUrl(AppSettings.SportyApiDomain);
+            ServiceLocator.Current.GetInstance<ISportyApi>().UpdateBaseUrl(AppSettings.SportyApiDomain);
             // Sends "LoginChanged" through MessagingCenter so pages listening for it can react to
             // the server change.
-            MessagingCenter.Send((object)this, "LoginChanged");
+            MessagingCenter.Send((object)this, MessagingKeys.LoginChanged);
             // Recomputes IsUat from the domain just stored, so the flag and the button text follow
             // the real setting.
             UpdateIsUat();
@@ -195,7 +195,7 @@ namespace SynoNo.ViewModels
 
         /// <summary>
         /// Adds three sample highlights to a new HighlightStore, all sharing one video link and
-        /// stamped with the current UTC time; only the third has an organisation and the Player
+        /// stamped with the current UTC time; only the third has an organisation and the Kept
         /// mode.
         /// </summary>
         private void TestData()

@@ -163,8 +163,8 @@ namespace SynoNo.Pages.ManageHighlight
             CrossMediaManager.Current.MediaFinished += CurrentOnMediaFinished;
             CrossMediaManager.Current.MediaFailed += CurrentOnMediaFailed;
             // Gives NaN while Duration is still zero before the clip has loaded.
-            var playerPosition = CrossMediaManager.Current.Position.TotalSeconds / CrossMediaManager.Current.Duration.TotalSeconds;
-            UpdateTimeDisplay(playerPosition, CrossMediaManager.Current.Duration, CrossMediaManager.Current.Position);
+            var progress = CrossMediaManager.Current.Position.TotalSeconds / CrossMediaManager.Current.Duration.TotalSeconds;
+            UpdateTimeDisplay(progress, CrossMediaManager.Current.Duration, CrossMediaManager.Current.Position);
         }
 
         private void CurrentOnMediaFailed(object sender, MediaFailedEventArgs e)

@@ -1,5 +1,6 @@
 using System.Linq;
 using SynoNo.Abstractions;
+using SynoNo.Core;
 using SynoNo.Data.PersistenceModels;
 using SynoNo.Extensions;
 using SynoNo.Services;
@@ -25,7 +26,7 @@ namespace SynoNo.Pages.Organisation
             
             // Sent from the constructor, so it runs once per page instance, before the view model
             // is resolved.
-            MessagingCenter.Send<IRotate>(this, "ChangeRotation");
+            MessagingCenter.Send<IRotate>(this, MessagingKeys.ChangeRotation);
 
             _vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<OrganisationHighlightsViewModel>();
 
@@ -56,7 +57,7 @@ namespace SynoNo.Pages.Organisation
             _deviceDisplayService.SubscribeScreenMetricsChanged(DeviceDisplayOnScreenMetricsChanged);
             // Registered before the load below, so a login change arriving while the page is shown
             // reloads the highlights list.
-            MessagingCenter.Subscribe<object>(this, "LoginChanged", (o) => {
+            MessagingCenter.Subscribe<object>(this, MessagingKeys.LoginChanged, (o) => {
                 _vm.Load();
             });
             _vm.CheckPermissions();
@@ -80,7 +81,7 @@ namespace SynoNo.Pages.Organisation
         {
             base.OnDisappearing();
             _deviceDisplayService.UnSubscribeScreenMetricsChanged(DeviceDisplayOnScreenMetricsChanged);
-            MessagingCenter.Unsubscribe<object>(this, "LoginChanged");
+            MessagingCenter.Unsubscribe<object>(this, MessagingKeys.LoginChanged);
         }
 
         private async void FlowListView_OnFlowItemTapped(object sender, ItemTappedEventArgs e)

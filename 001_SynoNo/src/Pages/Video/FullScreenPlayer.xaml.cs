@@ -1,6 +1,7 @@
 using System;
 using CommonServiceLocator;
 using SynoNo.Abstractions;
+using SynoNo.Core;
 using SynoNo.Core.EventArgs.SynoNoera;
 using SynoNo.Core.Extensions;
 using SynoNo.Services;
@@ -31,7 +32,7 @@ namespace SynoNo.Pages.Video
 
             this.SetHasNavigationBar(false);
 
-            MessagingCenter.Send<IRotate>(this, "ChangeRotation");
+            MessagingCenter.Send<IRotate>(this, MessagingKeys.ChangeRotation);
             _vm = ServiceLocator.Current.GetInstance<FullScreenPlayerViewModel>();
             _vm.VideoPath = videoPath.ToLocalIfNeeded();
             _vm.OnCloseAction = closeAction;
@@ -157,8 +158,8 @@ namespace SynoNo.Pages.Video
 
         private void DeviceDisplayOnScreenMetricsChanged(object sender, DisplayInfoChangedEventArgs e)
         {
-            // Turning upright closes the player. A pending ShowSubmit close is changed to a plain
-            // Pop first, so rotating never leads to submit.
+            // Turning upright closes the player. A pending OpenEditHighlight close is changed to a
+            // plain Pop first, so rotating never opens Edit.
             if (e.DisplayInfo.Orientation == DisplayOrientation.Portrait)
             {
                 if (_vm.OnCloseAction == VideoPlayerCloseAction.OpenEditHighlight)
@@ -193,8 +194,8 @@ namespace SynoNo.Pages.Video
             CrossMediaManager.Current.Play(new MediaFile(_vm.VideoPath, Plugin.MediaManager.Abstractions.Enums.MediaFileType.Video));
 
             // Before the clip loads, Duration may be zero, which gives NaN or infinity here.
-            var p = CrossMediaManager.Current.Position.TotalSeconds / CrossMediaManager.Current.Duration.TotalSeconds;
-            UpdateTimeDisplay(p, CrossMediaManager.Current.Duration, CrossMediaManager.Current.Position);
+            var progress = CrossMediaManager.Current.Position.TotalSeconds / CrossMediaManager.Current.Duration.TotalSeconds;
+            UpdateTimeDisplay(progress, CrossMediaManager.Current.Duration, CrossMediaManager.Current.Position);
         }
 
         private void Slider_OnTouchDown(object sender, EventArgs e)

@@ -1,4 +1,5 @@
 using SynoNo.Abstractions;
+using SynoNo.Core;
 using SynoNo.Data.Managers;
 using System;
 using SynoNo.Extensions;
@@ -51,12 +52,12 @@ namespace SynoNo.Pages.Video
 
             // Sent from the constructor, so subscribers see the request before the page appears;
             // the message carries only this page as sender.
-            MessagingCenter.Send(this, "ChangeRotation");
+            MessagingCenter.Send(this, MessagingKeys.ChangeRotation);
 
             // Both services are resolved once at construction; the current service locator must
             // already be set up before this page is created.
             HighlightManager = CommonServiceLocator.ServiceLocator.Current.GetInstance<IHighlightManager>();
-            NavigationService = CommonServiceLocator.ServiceLocator.Current.GetInstance<INavigationService>() as INavigationService;
+            NavigationService = CommonServiceLocator.ServiceLocator.Current.GetInstance<INavigationService>();
         }
 
         public event EventHandler<Core.EventArgs.SynoNoera.CloseReason> Close;

@@ -220,14 +220,12 @@ namespace SynoNo.ViewModels.ManageHighlight
         {
             var names = Organisations.Select(x => x.Name).ToArray();
 
-            var clubOrSchool = await DialogService.ActionSheetAsync(
+            var selection = await DialogService.ActionSheetAsync(
                 "Highlight for",
                 "Cancel",
                 null,
                 names
             );
-
-            var selection = clubOrSchool;
 
             // The sheet returns the chosen name. Cancel, or a dismissed sheet, matches no
             // organisation and leaves the selection unchanged. If two organisations share a name,

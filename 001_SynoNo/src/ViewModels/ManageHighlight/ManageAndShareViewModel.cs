@@ -34,7 +34,7 @@ namespace SynoNo.ViewModels.ManageHighlight
         private string _organisation;
         private Command _playVideoCommand;
         private Command _saveToGalleryCommand;
-        private Command _selectPhotoCommand;
+        private Command _selectHighlightCommand;
         private Command _shareCommand;
         private string _tags;
         private string _team;
@@ -190,11 +190,11 @@ namespace SynoNo.ViewModels.ManageHighlight
 
         public Command SelectHighlightCommand
         {
-            get => _selectPhotoCommand;
+            get => _selectHighlightCommand;
             set
             {
-                if (Equals(_selectPhotoCommand, value)) return;
-                _selectPhotoCommand = value;
+                if (Equals(_selectHighlightCommand, value)) return;
+                _selectHighlightCommand = value;
                 OnPropertyChanged();
             }
         }
@@ -298,19 +298,18 @@ namespace SynoNo.ViewModels.ManageHighlight
         {
             if (!fileMode)
             {
-                var path = AppSettings.ShareFormat;
-                var uri = string.Format(path, highlight.CloudId);
+                var uri = string.Format(AppSettings.ShareFormat, highlight.CloudId);
                 await _shareService.ShareUriAsync(
                     highlight.Name,
                     uri,
                     $"{highlight.Organisation} video highlight",
-                    $"Check out this {15} second video highlight for {highlight.Organisation} ");
+                    $"Check out this {AppSettings.TrimmedVideoLength} second video highlight for {highlight.Organisation} ");
             }
             else
             {
                 try
                 {
-                    await _shareService.ShareFileAsync(highlight.Name, highlight.FileLocations().Item1.FullFilePath);
+                    await _shareService.ShareFileAsync(highlight.Name, highlight.FileLocations().Video.FullFilePath);
                 }
                 catch (Exception ex)
                 {

@@ -37,7 +37,7 @@ namespace SynoNo.ViewModels.Modal
 
 			OkCommand = new Command(async () => await OkAsync());
 			CancelCommand = new Command(async () => await CancelAsync());
-			OnTeamSelectedCommand = new Command<SelectableTeam>(OnTeamSelectedAsync);
+			OnTeamSelectedCommand = new Command<SelectableTeam>(OnTeamSelected);
 
 			IsLoading = true;
 		}
@@ -55,7 +55,7 @@ namespace SynoNo.ViewModels.Modal
 			}
 		}
 
-		private void OnTeamSelectedAsync(SelectableTeam team)
+		private void OnTeamSelected(SelectableTeam team)
 		{
 			// Clears every other team so at most one stays selected across all groups.
 			foreach (var j in Teams.SelectMany(x => x))

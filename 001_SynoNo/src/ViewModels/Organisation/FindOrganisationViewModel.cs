@@ -108,7 +108,7 @@ namespace SynoNo.ViewModels.Organisation
                     _organisationStore.Add(organisation);
 
                     // Send message to allow other VMs to update
-                    _messageHub.Send(this, "OrganisationsChanged");
+                    _messageHub.Send(this, MessagingKeys.OrganisationsChanged);
                 }
 
                 Close();

@@ -37,17 +37,17 @@ namespace SynoNo.ViewModels.Organisation
         private List<Highlight> _allHighlights;
         private ObservableCollection<Highlight> _highlights;
         private bool _isUpgrading;
-        private string _upgrade;
+        private string _upgradeMessage;
 
         public string UpgradeMessage
         {
-            get => _upgrade;
+            get => _upgradeMessage;
             set
             {
-                if (string.Equals(_upgrade, value, StringComparison.Ordinal))
+                if (string.Equals(_upgradeMessage, value, StringComparison.Ordinal))
                     return;
 
-                _upgrade = value;
+                _upgradeMessage = value;
                 OnPropertyChanged();
             }
         }
@@ -121,7 +121,7 @@ namespace SynoNo.ViewModels.Organisation
 
         public async Task EditAndSharePageAsync(Highlight highlight)
         {
-            // Highlights still processing, of Unknown mode, or placeholder rows added by
+            // Highlights still processing, of Dummy mode, or placeholder rows added by
             // Highlights do nothing when tapped.
             if (highlight.IsProcessing || highlight.Mode == HighlightType.Dummy)
                 return;
@@ -162,14 +162,12 @@ namespace SynoNo.ViewModels.Organisation
                 if (Equals(_highlights, value))
                     return;
 
-                var highlightCollection = value;
-
                 // Pads the list to at least 10 rows with empty Highlight objects; this mutates the
                 // passed collection, and FilterHighlights and the mode check rely on those rows.
-                while (highlightCollection.Count < 10)
-                    highlightCollection.Add(new Highlight());
+                while (value.Count < 10)
+                    value.Add(new Highlight());
 
-                _highlights = highlightCollection;
+                _highlights = value;
 
                 OnPropertyChanged();
             }

@@ -121,7 +121,7 @@ namespace SynoNo.ViewModels.Video
         }
 
         /// <summary>
-        /// Positive steps move forward and negative move back; the Stepping event fires only after
+        /// Positive steps move forward and negative move back; the Frame state is sent only after
         /// the frame step completes.
         /// </summary>
         private async Task Step(int steps)
