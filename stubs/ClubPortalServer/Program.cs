@@ -1,4 +1,4 @@
-// Replacement: the club portal API server that SynoNo.Api (003_SynoNoApi) talks to. Serves the routes its
+// Replacement: the club portal API server that SynoNo.Api (SynoNo.Api) talks to. Serves the routes its
 // endpoints call; users, tokens and uploads are kept in memory, organisations, teams and tags come from
 // seed.json. Stand-in parts: Facebook/Google sign-in (no external token is ever linked to an account) and
 // the reset mail (the pin is written to the log).
