@@ -14,7 +14,7 @@ using Xunit;
 namespace SynoNo.Tests.Rules
 {
     /// <summary>
-    /// The queue and delete rules of HighlightManager over 002's VideoProcessor (a stand-in video is a one-line file).
+    /// The queue and delete rules of HighlightManager over SynoNo.Droid's VideoProcessor (a stand-in video is a one-line file).
     /// </summary>
     public class HighlightManagerTests
     {
